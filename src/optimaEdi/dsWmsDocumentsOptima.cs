@@ -1,0 +1,112 @@
+using System;
+using DokumentLibraryCore;
+namespace optimaEdi
+{
+    public class dsWmsDocumentsOptima : dsWmsDocuments
+    {
+        public CDNBase.AdoSession SesjaObj = null;
+        public CDNHlmn.IDokumentHaMag DokumentObj = null;
+        public override dsSchematyImportu.ImportResoult saveToERP(dsWmsDocuments.WmsDocumentsRow row, dsSchematyImportu.ImportSchematRow schemat)
+        {
+                dsSchematyImportu.ImportResoult RetVal = null;
+                Erp.ERP.LogIn();
+                // Session and document are reused only when both were injected; otherwise a new
+                // session is opened below.
+                bool sprawdz = SesjaObj != null && DokumentObj != null;
+                base.getLinesFromDb(row.Id);
+                RetVal = new DokumentLibraryCore.dsSchematyImportu.ImportResoult();
+
+                //utworzenie sesji
+                CDNBase.AdoSession tmpSqsja = this.SesjaObj;
+                if (!sprawdz)
+                {
+                    Program.ERP.LogIn();
+                    tmpSqsja = Program.ERP.Login.CreateSession();
+                }
+
+                try
+                {
+                    CDNHlmn.IDokumentHaMag FsObj = this.DokumentObj;
+
+
+                    if (schemat.Isc_Parm1 == "AI")
+                    {
+                        CDNBase.IAdoCollection aResults = (CDNBase.IAdoCollection)tmpSqsja.CreateObject("CDN.PodArkuszInwenNag", null);
+                        CDNHlmn.IPodArkuszInwNag nag = (CDNHlmn.IPodArkuszInwNag)aResults.AddNew(null);
+                        nag.TrNId = row.ErpId;
+                        nag.Opis = row.NumberString;
+                    }
+                    else
+                    {
+                        //generowanie dokumentu HaMag
+                        CDNHlmn.DokumentyHaMag hamg = (CDNHlmn.DokumentyHaMag)tmpSqsja.CreateObject("CDN.DokumentyHaMag", null);
+                        FsObj = (CDNHlmn.IDokumentHaMag)hamg.AddNew(null);
+                        int DokTyp = 311;
+                        // Rodzaj is the document type times 1000, here 311000.
+                        int Rodzaj = DokTyp * 1000;
+
+                        FsObj.Rodzaj = Rodzaj;
+                        FsObj.TypDokumentu = DokTyp;
+                        FsObj.NumerObcy = row.NumberString;
+                        FsObj.Bufor = 0;
+                        FsObj.PodID = 1;
+                        FsObj.PodmiotTyp = 1;
+
+                        CDNHlmn.Magazyny cMagazyny = (CDNHlmn.Magazyny)tmpSqsja.CreateObject("CDN.Magazyny", null);
+                        // Looks the storage location up by filter text built from RepositoryId, so
+                        // it must match an existing Mag_MagId.
+                        CDNHlmn.Magazyn cMagNrFiltr = (CDNHlmn.Magazyn)cMagazyny["Mag_MagId =" + row.RepositoryId.ToString()];
+                        FsObj.MagazynZrodlowy = cMagNrFiltr;
+
+                        // nadawanie artykułów
+                        getLinesFromDb(row.Id);
+                        var listPozFaktury = FsObj.Elementy;
+                        int idx = 0;
+                        // Line order follows WmsLines, which the call above fills for this row.
+                        foreach (dsWmsDocuments.WmsLinesRow rowLines in WmsLines)
+                        {
+                            CDNHlmn.IElementHaMag ePozycja = (CDNHlmn.IElementHaMag)listPozFaktury.AddNew(null);
+                            Log.LogAdd("[" + idx.ToString() + "]Dodje pozycjw WMS " + rowLines.ItemCode + "-" + rowLines.Quantity.ToString());
+                            ePozycja.TowarKod = rowLines.ItemCode;
+                            // Ilosc and IloscJM both get the WMS quantity unchanged, which assumes
+                            // the line is already in the item's base unit.
+                            ePozycja.Ilosc = (double)rowLines.Quantity;
+                            ePozycja.IloscJM = (double)rowLines.Quantity;
+                            idx++;
+
+                            // Saves the session every 50 lines, e.g. after lines 50, 100 and 150,
+                            // with a final save after the loop.
+                            if ((idx % 50 == 0))
+                            {
+                                DokumentLibraryCore.Log.LogAdd("Zapisuje sesje ");
+                                tmpSqsja.Save();
+                            }
+                        }
+                    }
+
+
+                    tmpSqsja.Save();
+
+                    // On the "AI" path FsObj stays the injected DokumentObj (or null), so these
+                    // values come from that object, not from the inventory header just saved.
+                    RetVal.Id = FsObj.ID;
+                    RetVal.Numer = FsObj.NumerPelny;
+                    RetVal.Type = FsObj.TypDokumentu;
+
+                }
+                catch (Exception ex)
+                {
+                    //recreate session
+                    Log.LogAdd("Błąd podczas tworzenia dokumentu. Tworzę nową sesje " + ex);
+                    tmpSqsja = null;
+                    // On any failure the local session is replaced, but the new one is not kept,
+                    // and RetVal is returned with its fields unset.
+                    tmpSqsja = Program.ERP.Login.CreateSession();
+
+                }
+
+                return RetVal;
+           
+        }
+    }
+}
