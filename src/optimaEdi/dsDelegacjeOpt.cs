@@ -1,7 +1,7 @@
 using System;
 using CDNBase;
 using DokumentLibraryCore;
-using DokumentLibraryCore.Erp;
+using static DokumentLibraryCore.Erp;
 
 namespace optimaEdi
 {

@@ -591,12 +591,10 @@ namespace optimaEdi
                 CDNBase.ICollection dokumenty = (CDNBase.ICollection)kontakt.Dokumenty;
 
 
-                // Only one relation object is created, so each pass overwrites it; only the last
-                // document in the list ends up linked.
-                OP_CSRSLib.IDokRelacja dokRelacja = (OP_CSRSLib.IDokRelacja)dokumenty.AddNew();
-
+                // One relation object per document, so every document in the list is linked.
                 foreach (dsSchematyImportu.ImportResoult id in list)
                 {
+                    OP_CSRSLib.IDokRelacja dokRelacja = (OP_CSRSLib.IDokRelacja)dokumenty.AddNew();
 
                     dokRelacja.DokumentId = id.Id;
                     dokRelacja.DokumentTyp = id.Type;
@@ -1567,9 +1565,8 @@ namespace optimaEdi
 
       
 
-            // An empty code still reaches this lookup and can match an item whose code or supplier
-            // code is empty.
-            if ((twr == null) && (eRow.Code != null))
+            // An empty code is not looked up (it would match any item with an empty supplier code).
+            if ((twr == null) && (eRow.Code != null) && (eRow.Code != ""))
             {
                 Log.LogAdd("Szukam towaru o kodzie" + eRow.Code);
                 //**************** UWAGA, eCode moze bylo puste ********

@@ -1,7 +1,7 @@
 using System;
 using CDNBase;
 using DokumentLibraryCore;
-using DokumentLibraryCore.Erp;
+using static DokumentLibraryCore.Erp;
 
 namespace optimaEdi
 {
@@ -188,6 +188,8 @@ namespace optimaEdi
 			CDNHeal.IKontrahent Kontrahent = null;
 			if (Kontrahenci == null)
 			{
+				// The VAT import looks contractors up before any save opened the session.
+				if (Sesja == null) Sesja = (AdoSession)Program.ERP.Login.CreateSession();
 				Kontrahenci = (ICollection)Sesja.CreateObject("CDN.Kontrahenci");
 			}
 			try
@@ -203,6 +205,7 @@ namespace optimaEdi
 			CDNHeal.IKontrahent Kontrahent = null;
 			if (Kontrahenci == null)
 			{
+				if (Sesja == null) Sesja = (AdoSession)Program.ERP.Login.CreateSession();
 				Kontrahenci = (ICollection)Sesja.CreateObject("CDN.Kontrahenci");
 			}
 			try

@@ -483,8 +483,8 @@ namespace optimaEdi
         {
             try
             {
-                Adres.NrLokalu = row.VaN_KntNrDomu;
-                Adres.NrDomu = row.VaN_KntNrLokalu;
+                Adres.NrLokalu = row.VaN_KntNrLokalu;
+                Adres.NrDomu = row.VaN_KntNrDomu;
                 Adres.Ulica = row.VaN_KntUlica;
                 Adres.KodPocztowy = row.VaN_KntKodPocztowy;
                 Adres.Kraj = row.VaN_KntNipKraj;

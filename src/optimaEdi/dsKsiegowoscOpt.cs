@@ -347,7 +347,7 @@ namespace optimaEdi
                     // month: the first day of the next month minus one day. For example, rok*100 +
                     // 3 gives rok = that year and mies = 3, so the result is the last day of month
                     // 3.
-                    rozlDate = new DateTime(rok, mies + 1, 1).AddDays(-1);
+                    rozlDate = new DateTime(rok, mies, 1).AddMonths(1).AddDays(-1);
 
                 }
                 RejestrVAT.DataWys = row.VaN_DataWys;

@@ -3,7 +3,7 @@ using CDNPlcfg;
 using CDNPrac;
 using CDNWypb;
 using DokumentLibraryCore;
-using DokumentLibraryCore.Erp;
+using static DokumentLibraryCore.Erp;
 using System;
 
 namespace optimaEdi

@@ -1,0 +1,36 @@
+-- Source documents of the document import (headers); a schema's Isc_Warunek narrows them.
+-- TrN_PodId, TrN_MagId, TrN_NadrzDok, TrN_ZwrIdOpt are ERP ids (0: none); the Seller… columns
+-- find or create the contractor, the Invoice… columns give dates, numbers, currency and warehouse.
+CREATE TABLE dbo.Naglowek (
+    TrN_TrNId INT IDENTITY(1,1) PRIMARY KEY,
+    TrN_TypDokumentu INT NOT NULL DEFAULT 0,
+    TrN_Korekta INT NOT NULL DEFAULT 0,
+    TrN_ZwrIdOpt INT NOT NULL DEFAULT 0,
+    TrN_NumerPelny NVARCHAR(50) NOT NULL DEFAULT '',
+    TrN_Seria NVARCHAR(20) NOT NULL DEFAULT '',
+    TrN_PodId INT NOT NULL DEFAULT 0,
+    Trn_LocId INT NOT NULL DEFAULT 0,
+    TrN_FPlId INT NOT NULL DEFAULT 0,
+    TrN_DdfId INT NOT NULL DEFAULT 0,
+    TrN_TypNB INT NOT NULL DEFAULT 1,
+    TrN_KursWal DECIMAL(15,4) NOT NULL DEFAULT 0,
+    TrN_MagId INT NOT NULL DEFAULT 0,
+    TrN_Mag2Id INT NOT NULL DEFAULT 0,
+    TrN_NadrzDok INT NOT NULL DEFAULT 0,
+    TrN_Opis NVARCHAR(500) NOT NULL DEFAULT '',
+    SellerTaxID NVARCHAR(30) NOT NULL DEFAULT '',
+    SellerName NVARCHAR(200) NOT NULL DEFAULT '',
+    SellerILN NVARCHAR(20) NOT NULL DEFAULT '',
+    SellerCode NVARCHAR(50) NOT NULL DEFAULT '',
+    SellerAccountNumber NVARCHAR(50) NOT NULL DEFAULT '',
+    SellerStreetAndNumber NVARCHAR(100) NOT NULL DEFAULT '',
+    SellerPostalCode NVARCHAR(20) NOT NULL DEFAULT '',
+    SellerCountry NVARCHAR(50) NOT NULL DEFAULT '',
+    SellerCityName NVARCHAR(50) NOT NULL DEFAULT '',
+    InvoiceNumber NVARCHAR(50) NOT NULL DEFAULT '',
+    InvoiceDate DATETIME,
+    SalesDate DATETIME,
+    InvoicePaymentDueDate DATETIME,
+    InvoiceCurrency NVARCHAR(3) NOT NULL DEFAULT '',
+    InvoiceMag NVARCHAR(20) NOT NULL DEFAULT ''
+);
