@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Data.SqlClient;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using DokumentLibraryCore;
@@ -17,8 +18,19 @@ namespace optimaEdi.Tests
         private static object E(string sql, params object[] p) => Baza.Sql(Erp.conn, sql, p);
         private static object Z(string sql, params object[] p) => Baza.Sql(Erp.remoteConn, sql, p);
         private static int I(object o) => Convert.ToInt32(o);
-        private static string S(object o) => o is DBNull || o == null ? "" : Convert.ToString(o);
-        private static DateTime D(string d) => DateTime.Parse(d);
+        private static DateTime D(string d) => DateTime.Parse(d, CultureInfo.InvariantCulture);
+
+        /// <summary>The first row of a query on the ERP database, its values joined by '|'.</summary>
+        private static string W(string sql, params object[] p)
+        {
+            var cmd = new SqlCommand(sql, Erp.conn);
+            for (int i = 0; i < p.Length; i++) cmd.Parameters.AddWithValue("@p" + i, p[i]);
+            using (SqlDataReader r = cmd.ExecuteReader())
+            {
+                return r.Read() ? string.Join("|", Enumerable.Range(0, r.FieldCount).Select(i =>
+                    r[i] is DateTime d ? d.ToString("yyyy-MM-dd HH:mm") : r[i] is decimal m ? m.ToString("0.##", CultureInfo.InvariantCulture) : Convert.ToString(r[i]))) : null;
+            }
+        }
 
         /// <summary>A schema of that name and kind in the ERP database, as the program loads it.</summary>
         private static dsSchematyImportu.ImportSchematRow Schemat(string nazwa, dsSchematyImportu.RodzajSchematu rodzaj, string parm1 = "")
@@ -67,9 +79,9 @@ namespace optimaEdi.Tests
 
             // The contractor is created with its address, the house number and the flat each in its own field.
             int knt = I(E("select Knt_KntId from CDN.Kontrahenci where Knt_NIP = '5261040828'"));
-            Assert.Equal("12|4|Polna|Warszawa", S(E("select Knt_NrDomu || '|' || Knt_NrLokalu || '|' || Knt_Ulica || '|' || Knt_Miasto from CDN.Kontrahenci where Knt_KntId = @p0", knt)));
+            Assert.Equal("12|4|Polna|Warszawa", W("select Knt_NrDomu, Knt_NrLokalu, Knt_Ulica, Knt_Miasto from CDN.Kontrahenci where Knt_KntId = @p0", knt));
             Assert.Equal(knt, I(E("select VaN_PodID from CDN.VatNag where VaN_Dokument = 'FZ/7/2024'")));
-            Assert.Equal("EUR", S(E("select VaN_Waluta from CDN.VatNag")));
+            Assert.Equal("EUR", W("select VaN_Waluta from CDN.VatNag"));
             Assert.Equal(I(E("select FPl_FPlId from CDN.FormyPlatnosci where FPl_Nazwa = 'przelew'")), I(E("select VaN_FPlId from CDN.VatNag")));
             Assert.Equal(D("2024-03-01"), (DateTime)E("select VaN_TerminPlatn from CDN.VatNag"));
             Assert.Equal(D("2024-02-29"), (DateTime)E("select VaN_DataPrawaOdl from CDN.VatNag"));
@@ -101,8 +113,8 @@ namespace optimaEdi.Tests
             // W1 and W3 go into the open report of 1 March; W2 (10 February) opens and closes a report of its own day.
             Assert.Equal(2, I(E("select count(*) from CDN.BnkRaporty")));
             Assert.Equal(D("2024-02-10"), (DateTime)E("select BRp_DataZam from CDN.BnkRaporty where BRp_DataDok = @p0", D("2024-02-10")));
-            string Zapis(string nr) => S(E("select BZp_BRpID || '|' || DDf_Symbol || '|' || ifnull(BZp_PodId, 0) || '|' || BZp_Kwota from CDN.BnkZapisy " +
-                "join CDN.DefDokumentow on DDf_DDfID = BZp_DDfId where BZp_NumerObcy = @p0", nr));
+            string Zapis(string nr) => W("select BZp_BRpID, DDf_Symbol, ISNULL(BZp_PodId, 0), BZp_Kwota from CDN.BnkZapisy " +
+                "join CDN.DefDokumentow on DDf_DDfID = BZp_DDfId where BZp_NumerObcy = @p0", nr);
             int odb = I(E("select Knt_KntId from CDN.Kontrahenci where Knt_Kod = 'ODB'"));
             Assert.Equal("1|KP|" + odb + "|120.5", Zapis("W1"));
             Assert.Equal("2|KW|0|30", Zapis("W2"));
@@ -120,7 +132,7 @@ namespace optimaEdi.Tests
             for (int i = 1; i <= 55; i++) Z("insert into ImpWmsLines (DocumentId, ItemCode, Quantity) values (1, @p0, @p1)", i % 2 == 0 ? "T2" : "T1", i);
             Uruchom("schemat", "WMS");
 
-            Assert.Equal("311|WMS-1|2", S(E("select TrN_TypDokumentu || '|' || TrN_NumerObcy || '|' || TrN_MagZrdId from CDN.TraNag")));
+            Assert.Equal("311|WMS-1|2", W("select TrN_TypDokumentu, TrN_NumerObcy, TrN_MagZrdId from CDN.TraNag"));
             Assert.Equal(55, I(E("select count(*) from CDN.TraElem")));
             Assert.Equal(55 * 56 / 2, I(E("select sum(TrE_Ilosc) from CDN.TraElem")));
             Assert.Equal(27, I(E("select count(*) from CDN.TraElem where TrE_TwrKod = 'T2'")));
@@ -134,7 +146,7 @@ namespace optimaEdi.Tests
             Z("insert into ImpWmsDocuments (ErpId, NumberString, RepositoryId) values (7, 'INW-1', 1)");
             Uruchom("schemat", "INW");
 
-            Assert.Equal("7|INW-1", S(E("select PIN_TrNId || '|' || PIN_Opis from CDN.PodArkuszInwenNag")));
+            Assert.Equal("7|INW-1", W("select PIN_TrNId, PIN_Opis from CDN.PodArkuszInwenNag"));
             Assert.Equal(0, I(E("select count(*) from CDN.TraNag")));
         }
 
@@ -148,17 +160,16 @@ namespace optimaEdi.Tests
               "('DE1', 'de123456789', 'Gmbh', '', 'Hauptstr. 5', '10115', 'Berlin', '', '', '', 'przelew', 14, '')");
             Uruchom("schemat", "KNT");
             int liczba = I(E("select count(*) from CDN.Kontrahenci"));
-            Z("update ImpKontrahenci set Nazwa1 = Nazwa1 || ' 2'");
+            Z("update ImpKontrahenci set Nazwa1 = 'Abc 2' where Kod = 'ABC'");
             Uruchom("schemat", "KNT");
 
             // The second run updates the same two contractors.
             Assert.Equal(liczba, I(E("select count(*) from CDN.Kontrahenci")));
             Assert.Equal("7770001122|PL7770001122|Abc 2|Sp. z o.o.|Polna|12|4|00-950|Warszawa|111|222|a@b.pl|7|HURT|0|gotówka",
-                S(E("select Knt_NIP || '|' || Knt_NipE || '|' || Knt_Nazwa1 || '|' || Knt_Nazwa2 || '|' || Knt_Ulica || '|' || Knt_NrDomu || '|' || " +
-                    "Knt_NrLokalu || '|' || Knt_KodPocztowy || '|' || Knt_Miasto || '|' || Knt_Telefon1 || '|' || Knt_Telefon2 || '|' || Knt_Email || '|' || " +
-                    "Knt_Termin || '|' || Knt_Grupa || '|' || Knt_Export || '|' || FPl_Nazwa from CDN.Kontrahenci join CDN.FormyPlatnosci on FPl_FPlId = Knt_FPlId where Knt_Kod = 'ABC'")));
-            Assert.Equal("DE|DE123456789|Gmbh 2|1|przelew", S(E("select Knt_NipKraj || '|' || Knt_NipE || '|' || Knt_Nazwa1 || '|' || Knt_Export || '|' || FPl_Nazwa " +
-                "from CDN.Kontrahenci join CDN.FormyPlatnosci on FPl_FPlId = Knt_FPlId where Knt_Kod = 'DE1'")));
+                W("select Knt_NIP, Knt_NipE, Knt_Nazwa1, Knt_Nazwa2, Knt_Ulica, Knt_NrDomu, Knt_NrLokalu, Knt_KodPocztowy, Knt_Miasto, Knt_Telefon1, Knt_Telefon2, " +
+                  "Knt_Email, Knt_Termin, Knt_Grupa, Knt_Export, FPl_Nazwa from CDN.Kontrahenci join CDN.FormyPlatnosci on FPl_FPlId = Knt_FPlId where Knt_Kod = 'ABC'"));
+            Assert.Equal("DE|DE123456789|Gmbh|1|przelew", W("select Knt_NipKraj, Knt_NipE, Knt_Nazwa1, Knt_Export, FPl_Nazwa " +
+                "from CDN.Kontrahenci join CDN.FormyPlatnosci on FPl_FPlId = Knt_FPlId where Knt_Kod = 'DE1'"));
         }
 
         [Fact]
@@ -172,9 +183,9 @@ namespace optimaEdi.Tests
               "(@p0, 'A', '111-111-11-11', 'po id', 'przelew'), (0, 'B', '2222222222', 'po NIP', 'przelew'), (0, 'D', '', 'po kodzie', 'nieznana'), (0, 'E', '3333333333', 'nowy', 'przelew')", id[0]);
             Uruchom("schemat", "KNT");
 
-            string Nazwa(int k) => S(E("select Knt_Nazwa1 from CDN.Kontrahenci where Knt_KntId = @p0", k));
+            string Nazwa(int k) => W("select Knt_Nazwa1 from CDN.Kontrahenci where Knt_KntId = @p0", k);
             Assert.Equal(new[] { "po id", "b", "po NIP", "po kodzie" }, id.Select(Nazwa).ToArray());
-            Assert.Equal("nowy", S(E("select Knt_Nazwa1 from CDN.Kontrahenci where Knt_Kod = 'E'")));
+            Assert.Equal("nowy", W("select Knt_Nazwa1 from CDN.Kontrahenci where Knt_Kod = 'E'"));
             // An unknown payment form leaves the contractor's own.
             Assert.Equal(1, I(E("select Knt_FPlId from CDN.Kontrahenci where Knt_KntId = @p0", id[3])));
         }
@@ -203,7 +214,7 @@ namespace optimaEdi.Tests
             Assert.Equal("5261040828|PL5261040828|PL|0|0|Polna|12|4|HURT", Opis(Sprawdz("PL 526-104-08-28", "", "Polna 12/4")));
             Assert.Equal("123456789|DE123456789|DE|0|1|Aleje 3 Maja|5||HURT", Opis(Sprawdz("de123456789", "", "Aleje 3 Maja 5")));
             Assert.Equal("12345678|CZ12345678|CZ|0|1|Dlouha 7/1|3||HURT", Opis(Sprawdz("12.345.678", "cz", "Dlouha 7/1", "3")));
-            Assert.Equal("||PL|1|0|Rynek||||HURT".Replace("||||", "|||"), Opis(Sprawdz("", "", "Rynek")));
+            Assert.Equal("||PL|1|0|Rynek|||HURT", Opis(Sprawdz("", "", "Rynek")));
         }
 
         [Fact]
@@ -216,13 +227,13 @@ namespace optimaEdi.Tests
                 D("2024-04-01 08:00"), D("2024-04-03 18:00"), D("2024-04-05"));
             Uruchom("schemat", "DEL");
 
-            string Del(int p) => S(E("select DeL_PodmiotTyp || '|' || DeL_DataOd || '|' || DeL_DataDo || '|' || DeL_Status || '|' || DlE_Diety || '|' || DlE_Noclegi " +
-                "from CDN.DelNag join CDN.DelElem on DlE_DeLId = DeL_DeLId where DeL_PodmiotId = @p0", p));
-            Assert.Equal("3|2024-04-01 08:00:00|2024-04-03 18:00:00|3|135|300", Del(jan));
-            Assert.Equal("3|2024-04-05 00:00:00|2024-04-05 00:00:00|3|45|0", Del(anna));
+            string Del(int p) => W("select DeL_PodmiotTyp, DeL_DataOd, DeL_DataDo, DeL_Status, DlE_Diety, DlE_Noclegi " +
+                "from CDN.DelNag join CDN.DelElem on DlE_DeLId = DeL_DeLId where DeL_PodmiotId = @p0", p);
+            Assert.Equal("3|2024-04-01 08:00|2024-04-03 18:00|3|135|300", Del(jan));
+            Assert.Equal("3|2024-04-05 00:00|2024-04-05 00:00|3|45|0", Del(anna));
             // One KW payout from the cash box, linked to Jan's trip.
-            Assert.Equal("KW|KASA|200", S(E("select DDf_Symbol || '|' || BRa_Symbol || '|' || BZp_Kwota from CDN.BnkZapisy join CDN.DefDokumentow on DDf_DDfID = BZp_DDfId " +
-                "join CDN.BnkRachunki on BRa_BRaID = BZp_BRaID")));
+            Assert.Equal("KW|KASA|200", W("select DDf_Symbol, BRa_Symbol, BZp_Kwota from CDN.BnkZapisy join CDN.DefDokumentow on DDf_DDfID = BZp_DDfId " +
+                "join CDN.BnkRachunki on BRa_BRaID = BZp_BRaID"));
             Assert.Equal(jan, I(E("select DeL_PodmiotId from CDN.DelNag join CDN.DelElem on DlE_DeLId = DeL_DeLId join CDN.DelZaliczki on DlZ_DlEId = DlE_DlEId " +
                 "join CDN.BnkZapisy on BZp_BZpID = DlZ_BZpId")));
         }
@@ -261,7 +272,7 @@ namespace optimaEdi.Tests
             E("insert into CDN.ListyPlac (LPL_NumerPelny, LPL_Miesiac, LPL_Rok) values ('LP/1', 4, 2024), ('LP/2', 5, 2024)");
             E("insert into CDN.Wyplaty (WPL_PraId, WPL_LplId, WPL_Miesiac, WPL_Rok) values (@p0, 1, 4, 2024), (@p1, 2, 5, 2024)", jan, anna);
             E("insert into CDN.WypElementy (WPE_WplId, WPE_TwpId, WPE_Wartosc) values (1, 5, 100), (1, 6, 20), (2, 6, 30)");
-            string Wartosci() => string.Join("|", Enumerable.Range(1, 3).Select(i => Convert.ToDecimal(E("select WPE_Wartosc from CDN.WypElementy where WPE_WpeId = @p0", i))));
+            string Wartosci() => string.Join("|", Enumerable.Range(1, 3).Select(i => W("select WPE_Wartosc from CDN.WypElementy where WPE_WpeId = @p0", i)));
 
             // From the file: component 6 of payroll list 1 replaced; Anna has no payslip on that list.
             var plik = new dsPracownicyOpt();

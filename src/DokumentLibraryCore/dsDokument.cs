@@ -195,8 +195,9 @@ namespace DokumentLibraryCore
             public ElementsRow(DataRowBuilder b) : base(b) { }
             public int OptimaId { get => Get<int>("OptimaId"); set => Set("OptimaId", value); }
             public string OptimaKod { get => Get<string>("OptimaKod"); set => Set("OptimaKod", value); }
-            public string EAN { get => Get<string>("EAN"); set => Set("EAN", value); }
-            public string Code { get => Get<string>("Code"); set => Set("Code", value); }
+            // EAN and Code read as null when the source gives none: the item look-up checks for null.
+            public string EAN { get => IsNull("EAN") ? null : Get<string>("EAN"); set => Set("EAN", value); }
+            public string Code { get => IsNull("Code") ? null : Get<string>("Code"); set => Set("Code", value); }
             public string Name { get => Get<string>("Name"); set => Set("Name", value); }
             public string UnitOfMeasure { get => Get<string>("UnitOfMeasure"); set => Set("UnitOfMeasure", value); }
             public string Description { get => Get<string>("Description"); set => Set("Description", value); }

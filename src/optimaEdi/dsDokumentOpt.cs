@@ -1565,8 +1565,9 @@ namespace optimaEdi
 
       
 
-            // An empty code is not looked up (it would match any item with an empty supplier code).
-            if ((twr == null) && (eRow.Code != null) && (eRow.Code != ""))
+            // An empty code still reaches this lookup and can match an item whose code or supplier
+            // code is empty.
+            if ((twr == null) && (eRow.Code != null))
             {
                 Log.LogAdd("Szukam towaru o kodzie" + eRow.Code);
                 //**************** UWAGA, eCode moze bylo puste ********
