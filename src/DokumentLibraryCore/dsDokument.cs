@@ -75,8 +75,7 @@ namespace DokumentLibraryCore
         {
             Erp.ERP.PolaczSql();
             Naglowek.Clear();
-            string warunek = schemat.Isc_Warunek.Trim() == "" ? "" : " where " + schemat.Isc_Warunek;
-            new SqlDataAdapter("select * from Naglowek" + warunek + " order by TrN_TrNId", Erp.remoteConn).Fill(Naglowek);
+            dsSchematyImportu.wczytaj(Naglowek, schemat.Isc_Warunek.Trim());
             Log.LogAdd("Schemat " + schemat.Isc_Name + ", dokumentów w bazie źródłowej: " + Naglowek.Count);
             if (pokazListe)
             {
@@ -113,9 +112,7 @@ namespace DokumentLibraryCore
                         pole.SetValue(doc, Convert.ChangeType(r[pole.Name], pole.FieldType));
                     }
                 }
-                SqlDataAdapter elementy = new SqlDataAdapter("select * from Elements where TrN_TrNId = @Id order by Ele_Id", Erp.remoteConn);
-                elementy.SelectCommand.Parameters.AddWithValue("@Id", r.TrN_TrNId);
-                elementy.Fill(doc.Elements);
+                dsSchematyImportu.wczytaj(doc.Elements, "TrN_TrNId = @Id", r.TrN_TrNId);
 
                 dsSchematyImportu.ImportResoult wynik = doc.saveToERP(false, schemat);
                 Log.LogAdd("Dokument " + r.TrN_NumerPelny + " [" + r.TrN_TrNId + "] zapisany jako " + wynik.Numer + " [" + wynik.Id + "]");
