@@ -57,12 +57,12 @@ namespace optimaEdi.Tests
                 .Concat(Directory.GetFiles(Katalog("src/optimaEdi/Sql"), rodzaj + ".*.sql").OrderBy(f => f));
 
         /// <summary>New ERP and source databases, with the program's ERP object logged in over them.</summary>
-        public static ErpOptima Nowa()
+        public static ErpProgramu Nowa()
         {
             string nr = DateTime.Now.ToString("HHmmssfff") + "_" + (++licznik);
             Skrypt("ERP" + nr, Skrypty("Erp"));
             Skrypt("ZRODLO" + nr, Skrypty("Zrodlo"));
-            ErpOptima erp = new ErpOptima(Polaczenie("ERP" + nr), Polaczenie("ZRODLO" + nr));
+            ErpProgramu erp = new ErpProgramu(Polaczenie("ERP" + nr), Polaczenie("ZRODLO" + nr));
             Program.ERP = erp;
             erp.PolaczSql();
             erp.LogIn();

@@ -124,10 +124,10 @@ namespace DokumentLibrary
         }
 
         /// <summary>Writes a row of the import log and gives its id.</summary>
-        public int dodajImportDoLoga(RodzajImportu rodzaj, int id, int optimaId, int impSesja, StanImportu stan)
+        public int dodajImportDoLoga(RodzajImportu rodzaj, int id, int erpId, int impSesja, StanImportu stan)
         {
             polecenie(Erp.conn, "insert into dbo.ImpElem (ImE_ImpId, ImE_Rodzaj, ImE_DokId, ImE_OptimaId, ImE_Stan, ImE_TSImport) values (@p0, @p1, @p2, @p3, @p4, @p5)",
-                impSesja, (int)rodzaj, id, optimaId, (int)stan, DateTime.Now);
+                impSesja, (int)rodzaj, id, erpId, (int)stan, DateTime.Now);
             return Convert.ToInt32(polecenie(Erp.conn, "select max(ImE_Id) from dbo.ImpElem"));
         }
 

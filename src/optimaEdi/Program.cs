@@ -12,7 +12,7 @@ namespace optimaEdi
     static class Program
     {
         /// <summary>The ERP of the running program (also Erp.ERP).</summary>
-        public static ErpOptima ERP;
+        public static ErpProgramu ERP;
 
         const string Komendy = @"optimaEdi <job> ...
   kompletacja                                  recipe changes (window)
@@ -34,7 +34,7 @@ namespace optimaEdi
             }
             Log.Plik = Settings.Default.LogPlik;
             dsSchematyImportu.IdSchematuKorekt = Settings.Default.ZamowieniaKorektySchemat;
-            ERP = new ErpOptima(Settings.Default.ErpConnectionString, Settings.Default.ZrodloConnectionString);
+            ERP = new ErpProgramu(Settings.Default.ErpConnectionString, Settings.Default.ZrodloConnectionString);
             ERP.PolaczSql();
             ERP.LogIn();
             Uruchom(args);

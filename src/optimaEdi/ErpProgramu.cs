@@ -7,14 +7,14 @@ namespace optimaEdi
     /// The ERP of this program: its databases and the login to the ERP's API with the operator and
     /// company from the settings.
     /// </summary>
-    public class ErpOptima : Erp
+    public class ErpProgramu : Erp
     {
         /// <summary>The ERP login, null until LogIn.</summary>
         public CDNBase.ILogin Login;
 
         private readonly string polaczenie;
 
-        public ErpOptima(string conn, string remoteConn) : base(conn, remoteConn)
+        public ErpProgramu(string conn, string remoteConn) : base(conn, remoteConn)
         {
             polaczenie = conn;
             kontrahenci = new dsKontrahenciOpt();
