@@ -1,6 +1,8 @@
 using System;
 using System.Collections.Generic;
+using System.Data;
 using System.Data.SqlClient;
+using System.Globalization;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
@@ -70,11 +72,17 @@ namespace optimaEdi.Tests
         }
 
         /// <summary>Runs SQL on a connection, values as @p0, @p1 …; gives the first value of the first row.</summary>
-        public static object Sql(SqlConnection conn, string sql, params object[] wartosci)
+        public static object Sql(SqlConnection conn, string sql, params object[] wartosci) => Erp.Polecenie(conn, sql, wartosci);
+
+        /// <summary>Rows of a query (values as @p0, @p1 …), each as its values joined by "|" (dates as yyyy-MM-dd).</summary>
+        public static List<string> Wiersze(SqlConnection conn, string sql, params object[] wartosci)
         {
-            SqlCommand cmd = new SqlCommand(sql, conn);
-            for (int i = 0; i < wartosci.Length; i++) cmd.Parameters.AddWithValue("@p" + i, wartosci[i] ?? DBNull.Value);
-            return cmd.ExecuteScalar();
+            DataTable t = new DataTable();
+            SqlDataAdapter a = new SqlDataAdapter(sql, conn);
+            for (int i = 0; i < wartosci.Length; i++) a.SelectCommand.Parameters.AddWithValue("@p" + i, wartosci[i]);
+            a.Fill(t);
+            return t.Rows.Cast<DataRow>().Select(r => string.Join("|", r.ItemArray.Select(v =>
+                v is DateTime d ? d.ToString("yyyy-MM-dd") : Convert.ToString(v, CultureInfo.InvariantCulture)))).ToList();
         }
 
         /// <summary>

@@ -16,15 +16,7 @@ namespace optimaEdi.Tests
         private static int I(string sql, params object[] p) => Convert.ToInt32(E(sql, p));
 
         /// <summary>Rows of a query on the ERP database, each as its values joined by "|" (dates as yyyy-MM-dd).</summary>
-        private static List<string> W(string sql, params object[] p)
-        {
-            DataTable t = new DataTable();
-            SqlDataAdapter a = new SqlDataAdapter(sql, Erp.conn);
-            for (int i = 0; i < p.Length; i++) a.SelectCommand.Parameters.AddWithValue("@p" + i, p[i]);
-            a.Fill(t);
-            return t.Rows.Cast<DataRow>().Select(r => string.Join("|", r.ItemArray.Select(v =>
-                v is DateTime d ? d.ToString("yyyy-MM-dd") : Convert.ToString(v, CultureInfo.InvariantCulture)))).ToList();
-        }
+        private static List<string> W(string sql, params object[] p) => Baza.Wiersze(Erp.conn, sql, p);
 
         /// <summary>An import schema of the documents kind.</summary>
         private static dsSchematyImportu.ImportSchematRow Schemat(string nazwa, int typ, string warunek, int domyslny = 0, string parm3 = "", string preQuery = "")

@@ -19,13 +19,7 @@ namespace optimaEdi.Tests
         private static decimal D(string s) => decimal.Parse(s, CultureInfo.InvariantCulture);
 
         /// <summary>Rows of a query, each as its values joined by "|" (dates as yyyy-MM-dd).</summary>
-        private static List<string> W(SqlConnection conn, string sql)
-        {
-            DataTable t = new DataTable();
-            new SqlDataAdapter(sql, conn).Fill(t);
-            return t.Rows.Cast<DataRow>().Select(r => string.Join("|", r.ItemArray.Select(v =>
-                v is DateTime d ? d.ToString("yyyy-MM-dd") : Convert.ToString(v, CultureInfo.InvariantCulture)))).ToList();
-        }
+        private static List<string> W(SqlConnection conn, string sql) => Baza.Wiersze(conn, sql);
 
         /// <summary>New databases with contractors, categories, the accounts and journals of period 1 in the ERP.</summary>
         private static void Nowa()

@@ -71,17 +71,17 @@ namespace DokumentLibrary
             DataTable nag = vat ? (DataTable)VatNag : DekNag;
             string idNag = vat ? "VaN_VaNID" : "DeN_DeNId", ident = vat ? "VaN_IdentKsieg" : "DeN_IdentKsieg";
             string zNag = " from " + nag.TableName + " where " + (schemat.Isc_Warunek == "" ? "1 = 1" : schemat.Isc_Warunek);
-            int impSesja = Convert.ToInt32(polecenie(Erp.conn, "select ISNULL(max(ImE_ImpId), 0) + 1 from dbo.ImpElem"));
+            int impSesja = Convert.ToInt32(Erp.Polecenie(Erp.conn, "select ISNULL(max(ImE_ImpId), 0) + 1 from dbo.ImpElem"));
             Log.LogAdd("Import księgowy " + schemat.Isc_Name + ", sesja " + impSesja);
             try
             {
-                new SqlDataAdapter("select *" + zNag, Erp.remoteConn).Fill(nag);
+                dsSchematyImportu.wczytaj(nag, schemat.Isc_Warunek);
                 // The headers of this import are listed in the ERP database for the views of the
                 // headers imported before.
-                polecenie(Erp.conn, "delete dbo.ImpBiezace where ImB_Rodzaj = @p0", (int)r);
+                Erp.Polecenie(Erp.conn, "delete dbo.ImpBiezace where ImB_Rodzaj = @p0", (int)r);
                 foreach (DataRow row in nag.Rows)
                 {
-                    polecenie(Erp.conn, "insert into dbo.ImpBiezace (ImB_Rodzaj, ImB_DokId, ImB_IdentKsieg) values (@p0, @p1, @p2)", (int)r, row[idNag], row[ident]);
+                    Erp.Polecenie(Erp.conn, "insert into dbo.ImpBiezace (ImB_Rodzaj, ImB_DokId, ImB_IdentKsieg) values (@p0, @p1, @p2)", (int)r, row[idNag], row[ident]);
                 }
                 sprawdzZmienione(r, impSesja);
                 DataTable pominiete = new DataTable();
@@ -95,7 +95,7 @@ namespace DokumentLibrary
                 }
                 string el = vat ? "VatElem where VaT_VaNID" : "DekElem where DeE_DeNId";
                 new SqlDataAdapter("select * from " + el + " in (select " + idNag + zNag + ")", Erp.remoteConn).Fill(vat ? (DataTable)VatElem : DekElem);
-                object data = polecenie(Erp.conn, "select max(DeN_DataOpe) from CDN.DekretyNag where DeN_Bufor = 0");
+                object data = Erp.Polecenie(Erp.conn, "select max(DeN_DataOpe) from CDN.DekretyNag where DeN_Bufor = 0");
                 ostatnieKsiegowanie = data is DateTime ? (DateTime)data : DateTime.MinValue;
             }
             catch (Exception exc)
@@ -126,29 +126,22 @@ namespace DokumentLibrary
         /// <summary>Writes a row of the import log and gives its id.</summary>
         public int dodajImportDoLoga(RodzajImportu rodzaj, int id, int erpId, int impSesja, StanImportu stan)
         {
-            polecenie(Erp.conn, "insert into dbo.ImpElem (ImE_ImpId, ImE_Rodzaj, ImE_DokId, ImE_OptimaId, ImE_Stan, ImE_TSImport) values (@p0, @p1, @p2, @p3, @p4, @p5)",
+            Erp.Polecenie(Erp.conn, "insert into dbo.ImpElem (ImE_ImpId, ImE_Rodzaj, ImE_DokId, ImE_OptimaId, ImE_Stan, ImE_TSImport) values (@p0, @p1, @p2, @p3, @p4, @p5)",
                 impSesja, (int)rodzaj, id, erpId, (int)stan, DateTime.Now);
-            return Convert.ToInt32(polecenie(Erp.conn, "select max(ImE_Id) from dbo.ImpElem"));
+            return Convert.ToInt32(Erp.Polecenie(Erp.conn, "select max(ImE_Id) from dbo.ImpElem"));
         }
 
         /// <summary>Withdraws a log entry, so the document is imported again.</summary>
         public void wycofajLoga(ImportElemRow row)
         {
-            polecenie(Erp.conn, "delete dbo.ImpElem where ImE_Id = @p0", row.ImE_Id);
+            Erp.Polecenie(Erp.conn, "delete dbo.ImpElem where ImE_Id = @p0", row.ImE_Id);
         }
 
         /// <summary>The ERP's journal for a source journal symbol; the symbol itself when not mapped.</summary>
         public string getMapDziennik(string dziennik, RodzajImportu rodzaj)
         {
-            object symbol = polecenie(Erp.conn, "select MaD_Erp from dbo.MapDziennik where MaD_Rodzaj = @p0 and MaD_Zrodlo = @p1", (int)rodzaj, dziennik);
+            object symbol = Erp.Polecenie(Erp.conn, "select MaD_Erp from dbo.MapDziennik where MaD_Rodzaj = @p0 and MaD_Zrodlo = @p1", (int)rodzaj, dziennik);
             return symbol == null || symbol is DBNull ? dziennik : symbol.ToString();
-        }
-
-        private static object polecenie(SqlConnection conn, string sql, params object[] wartosci)
-        {
-            SqlCommand cmd = new SqlCommand(sql, conn);
-            for (int i = 0; i < wartosci.Length; i++) cmd.Parameters.AddWithValue("@p" + i, wartosci[i]);
-            return cmd.ExecuteScalar();
         }
 
         public class VatNagDataTable : TypedTable<VatNagRow>

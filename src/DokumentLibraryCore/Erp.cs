@@ -1,3 +1,4 @@
+using System;
 using System.Data;
 using System.Data.SqlClient;
 
@@ -31,6 +32,14 @@ namespace DokumentLibraryCore
 
         public virtual void LogOut()
         {
+        }
+
+        /// <summary>Runs SQL with its values as @p0, @p1 …; gives the first value of the first row.</summary>
+        public static object Polecenie(SqlConnection polaczenie, string sql, params object[] wartosci)
+        {
+            SqlCommand cmd = new SqlCommand(sql, polaczenie);
+            for (int i = 0; i < wartosci.Length; i++) cmd.Parameters.AddWithValue("@p" + i, wartosci[i] ?? DBNull.Value);
+            return cmd.ExecuteScalar();
         }
 
         /// <summary>Opens both database connections when they are not open.</summary>

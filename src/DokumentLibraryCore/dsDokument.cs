@@ -96,9 +96,7 @@ namespace DokumentLibraryCore
                     postep.Postep.PerformStep();
                     Application.DoEvents();
                 }
-                SqlCommand byl = new SqlCommand("select count(*) from dbo.ImportDokumentow where Imd_ZrodloId = @Id and Imd_TrNId <> 0", Erp.conn);
-                byl.Parameters.AddWithValue("@Id", r.TrN_TrNId);
-                if (Convert.ToInt32(byl.ExecuteScalar()) > 0)
+                if (Convert.ToInt32(Erp.Polecenie(Erp.conn, "select count(*) from dbo.ImportDokumentow where Imd_ZrodloId = @p0 and Imd_TrNId <> 0", r.TrN_TrNId)) > 0)
                 {
                     continue;
                 }
@@ -116,11 +114,7 @@ namespace DokumentLibraryCore
 
                 dsSchematyImportu.ImportResoult wynik = doc.saveToERP(false, schemat);
                 Log.LogAdd("Dokument " + r.TrN_NumerPelny + " [" + r.TrN_TrNId + "] zapisany jako " + wynik.Numer + " [" + wynik.Id + "]");
-                SqlCommand log = new SqlCommand("insert into dbo.ImportDokumentow (Imd_ZrodloId, Imd_TrNId, Imd_Numer) values (@Id, @TrNId, @Numer)", Erp.conn);
-                log.Parameters.AddWithValue("@Id", r.TrN_TrNId);
-                log.Parameters.AddWithValue("@TrNId", wynik.Id);
-                log.Parameters.AddWithValue("@Numer", wynik.Numer ?? "");
-                log.ExecuteNonQuery();
+                Erp.Polecenie(Erp.conn, "insert into dbo.ImportDokumentow (Imd_ZrodloId, Imd_TrNId, Imd_Numer) values (@p0, @p1, @p2)", r.TrN_TrNId, wynik.Id, wynik.Numer ?? "");
                 if (wynik.Id != 0)
                 {
                     wyniki.Add(wynik);
@@ -161,20 +155,20 @@ namespace DokumentLibraryCore
         public class NaglowekRow : TypedRow
         {
             public NaglowekRow(DataRowBuilder b) : base(b) { }
-            public int TrN_TrNId { get => Get<int>("TrN_TrNId"); set => Set("TrN_TrNId", value); }
-            public int TrN_TypDokumentu { get => Get<int>("TrN_TypDokumentu"); set => Set("TrN_TypDokumentu", value); }
-            public int TrN_PodId { get => Get<int>("TrN_PodId"); set => Set("TrN_PodId", value); }
-            public int Trn_LocId { get => Get<int>("Trn_LocId"); set => Set("Trn_LocId", value); }
-            public int TrN_FPlId { get => Get<int>("TrN_FPlId"); set => Set("TrN_FPlId", value); }
-            public int TrN_DdfId { get => Get<int>("TrN_DdfId"); set => Set("TrN_DdfId", value); }
-            public string TrN_Seria { get => Get<string>("TrN_Seria"); set => Set("TrN_Seria", value); }
-            public string TrN_NumerPelny { get => Get<string>("TrN_NumerPelny"); set => Set("TrN_NumerPelny", value); }
-            public int TrN_TypNB { get => Get<int>("TrN_TypNB"); set => Set("TrN_TypNB", value); }
-            public decimal TrN_KursWal { get => Get<decimal>("TrN_KursWal"); set => Set("TrN_KursWal", value); }
-            public int TrN_MagId { get => Get<int>("TrN_MagId"); set => Set("TrN_MagId", value); }
-            public int TrN_Mag2Id { get => Get<int>("TrN_Mag2Id"); set => Set("TrN_Mag2Id", value); }
-            public int TrN_NadrzDok { get => Get<int>("TrN_NadrzDok"); set => Set("TrN_NadrzDok", value); }
-            public string TrN_Opis { get => Get<string>("TrN_Opis"); set => Set("TrN_Opis", value); }
+            public int TrN_TrNId => Get<int>("TrN_TrNId");
+            public int TrN_TypDokumentu => Get<int>("TrN_TypDokumentu");
+            public int TrN_PodId => Get<int>("TrN_PodId");
+            public int Trn_LocId => Get<int>("Trn_LocId");
+            public int TrN_FPlId => Get<int>("TrN_FPlId");
+            public int TrN_DdfId => Get<int>("TrN_DdfId");
+            public string TrN_Seria => Get<string>("TrN_Seria");
+            public string TrN_NumerPelny => Get<string>("TrN_NumerPelny");
+            public int TrN_TypNB => Get<int>("TrN_TypNB");
+            public decimal TrN_KursWal => Get<decimal>("TrN_KursWal");
+            public int TrN_MagId => Get<int>("TrN_MagId");
+            public int TrN_Mag2Id => Get<int>("TrN_Mag2Id");
+            public int TrN_NadrzDok => Get<int>("TrN_NadrzDok");
+            public string TrN_Opis => Get<string>("TrN_Opis");
         }
 
         public class ElementsDataTable : TypedTable<ElementsRow>
@@ -195,15 +189,15 @@ namespace DokumentLibraryCore
             // EAN and Code read as null when the source gives none: the item look-up checks for null.
             public string EAN { get => IsNull("EAN") ? null : Get<string>("EAN"); set => Set("EAN", value); }
             public string Code { get => IsNull("Code") ? null : Get<string>("Code"); set => Set("Code", value); }
-            public string Name { get => Get<string>("Name"); set => Set("Name", value); }
-            public string UnitOfMeasure { get => Get<string>("UnitOfMeasure"); set => Set("UnitOfMeasure", value); }
-            public string Description { get => Get<string>("Description"); set => Set("Description", value); }
-            public decimal InvoiceQuantity { get => Get<decimal>("InvoiceQuantity"); set => Set("InvoiceQuantity", value); }
-            public decimal NetAmount { get => Get<decimal>("NetAmount"); set => Set("NetAmount", value); }
-            public decimal NetAmountCurr { get => Get<decimal>("NetAmountCurr"); set => Set("NetAmountCurr", value); }
-            public decimal TaxRate { get => Get<decimal>("TaxRate"); set => Set("TaxRate", value); }
-            public decimal InvoiceUnitNetPrice { get => Get<decimal>("InvoiceUnitNetPrice"); set => Set("InvoiceUnitNetPrice", value); }
-            public decimal InvoiceUnitPriceCurr { get => Get<decimal>("InvoiceUnitPriceCurr"); set => Set("InvoiceUnitPriceCurr", value); }
+            public string Name => Get<string>("Name");
+            public string UnitOfMeasure => Get<string>("UnitOfMeasure");
+            public string Description => Get<string>("Description");
+            public decimal InvoiceQuantity => Get<decimal>("InvoiceQuantity");
+            public decimal NetAmount => Get<decimal>("NetAmount");
+            public decimal NetAmountCurr => Get<decimal>("NetAmountCurr");
+            public decimal TaxRate => Get<decimal>("TaxRate");
+            public decimal InvoiceUnitNetPrice => Get<decimal>("InvoiceUnitNetPrice");
+            public decimal InvoiceUnitPriceCurr => Get<decimal>("InvoiceUnitPriceCurr");
         }
 
         public class ListaTrnDataTable : TypedTable<ListaTrnRow>
@@ -214,7 +208,7 @@ namespace DokumentLibraryCore
         public class ListaTrnRow : TypedRow
         {
             public ListaTrnRow(DataRowBuilder b) : base(b) { }
-            public int TrN_TrNId { get => Get<int>("TrN_TrNId"); set => Set("TrN_TrNId", value); }
+            public int TrN_TrNId => Get<int>("TrN_TrNId");
         }
 
         public class KorektaZamowieniaDataTable : TypedTable<KorektaZamowieniaRow>
@@ -228,11 +222,11 @@ namespace DokumentLibraryCore
         public class KorektaZamowieniaRow : TypedRow
         {
             public KorektaZamowieniaRow(DataRowBuilder b) : base(b) { }
-            public int TrN_TrNId { get => Get<int>("TrN_TrNId"); set => Set("TrN_TrNId", value); }
-            public string TrN_NumerPelny { get => Get<string>("TrN_NumerPelny"); set => Set("TrN_NumerPelny", value); }
-            public int TrN_PodId { get => Get<int>("TrN_PodId"); set => Set("TrN_PodId", value); }
-            public int TrN_MagZrdId { get => Get<int>("TrN_MagZrdId"); set => Set("TrN_MagZrdId", value); }
-            public int TrE_TrEId { get => Get<int>("TrE_TrEId"); set => Set("TrE_TrEId", value); }
+            public int TrN_TrNId => Get<int>("TrN_TrNId");
+            public string TrN_NumerPelny => Get<string>("TrN_NumerPelny");
+            public int TrN_PodId => Get<int>("TrN_PodId");
+            public int TrN_MagZrdId => Get<int>("TrN_MagZrdId");
+            public int TrE_TrEId => Get<int>("TrE_TrEId");
             public double TrE_DoKorekty { get => Get<double>("TrE_DoKorekty"); set => Set("TrE_DoKorekty", value); }
         }
 
@@ -244,8 +238,8 @@ namespace DokumentLibraryCore
         public class FakturyRow : TypedRow
         {
             public FakturyRow(DataRowBuilder b) : base(b) { }
-            public int TrN_TrNId { get => Get<int>("TrN_TrNId"); set => Set("TrN_TrNId", value); }
-            public string TrN_NumerPelny { get => Get<string>("TrN_NumerPelny"); set => Set("TrN_NumerPelny", value); }
+            public int TrN_TrNId => Get<int>("TrN_TrNId");
+            public string TrN_NumerPelny => Get<string>("TrN_NumerPelny");
         }
 
         public class FsDoKorektyDataTable : TypedTable<FsDoKorektyRow>
@@ -259,7 +253,7 @@ namespace DokumentLibraryCore
         {
             public FsDoKorektyRow(DataRowBuilder b) : base(b) { }
             public int TrE_Lp { get => Get<int>("TrE_Lp"); set => Set("TrE_Lp", value); }
-            public int TrE_TwrId { get => Get<int>("TrE_TwrId"); set => Set("TrE_TwrId", value); }
+            public int TrE_TwrId => Get<int>("TrE_TwrId");
             public decimal TrE_DoKorekty { get => Get<decimal>("TrE_DoKorekty"); set => Set("TrE_DoKorekty", value); }
             public double TrE_IloscKorektaProp { get => Get<double>("TrE_IloscKorektaProp"); set => Set("TrE_IloscKorektaProp", value); }
         }

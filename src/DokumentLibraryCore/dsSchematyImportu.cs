@@ -1,3 +1,4 @@
+using System.Linq;
 using System.Data;
 using System.Data.SqlClient;
 
@@ -45,7 +46,7 @@ namespace DokumentLibraryCore
         public class ImportSchematDataTable : TypedTable<ImportSchematRow>
         {
             public ImportSchematDataTable() : base("ImportSchemat", b => new ImportSchematRow(b),
-                "Isc_Id", typeof(int), "Isc_Name", typeof(string), "Isc_Rodzaj", typeof(int), "Isc_Domyslny", typeof(int),
+                "Isc_Name", typeof(string), "Isc_Rodzaj", typeof(int),
                 "Isc_ImpRodzaj", typeof(int), "Isc_ImpTyp", typeof(int), "Isc_ImpKnt", typeof(int), "Isc_ImpMag", typeof(string),
                 "Isc_ImpDDF", typeof(int), "Isc_ImpDokCheckIn", typeof(int), "Isc_ImpFpId", typeof(int),
                 "Isc_Parm1", typeof(string), "Isc_Parm2", typeof(string), "Isc_Parm3", typeof(string),
@@ -57,22 +58,21 @@ namespace DokumentLibraryCore
         public class ImportSchematRow : TypedRow
         {
             public ImportSchematRow(DataRowBuilder b) : base(b) { }
-            public int Isc_Id { get => Get<int>("Isc_Id"); set => Set("Isc_Id", value); }
-            public string Isc_Name { get => Get<string>("Isc_Name"); set => Set("Isc_Name", value); }
-            public RodzajSchematu Isc_Rodzaj { get => (RodzajSchematu)Get<int>("Isc_Rodzaj"); set => Set("Isc_Rodzaj", (int)value); }
-            public int Isc_ImpRodzaj { get => Get<int>("Isc_ImpRodzaj"); set => Set("Isc_ImpRodzaj", value); }
-            public int Isc_ImpTyp { get => Get<int>("Isc_ImpTyp"); set => Set("Isc_ImpTyp", value); }
-            public int Isc_ImpKnt { get => Get<int>("Isc_ImpKnt"); set => Set("Isc_ImpKnt", value); }
-            public string Isc_ImpMag { get => Get<string>("Isc_ImpMag"); set => Set("Isc_ImpMag", value); }
-            public int Isc_ImpDDF { get => Get<int>("Isc_ImpDDF"); set => Set("Isc_ImpDDF", value); }
-            public int Isc_ImpDokCheckIn { get => Get<int>("Isc_ImpDokCheckIn"); set => Set("Isc_ImpDokCheckIn", value); }
-            public int Isc_ImpFpId { get => Get<int>("Isc_ImpFpId"); set => Set("Isc_ImpFpId", value); }
-            public string Isc_Parm1 { get => Get<string>("Isc_Parm1"); set => Set("Isc_Parm1", value); }
-            public string Isc_Parm2 { get => Get<string>("Isc_Parm2"); set => Set("Isc_Parm2", value); }
-            public string Isc_Parm3 { get => Get<string>("Isc_Parm3"); set => Set("Isc_Parm3", value); }
+            public string Isc_Name => Get<string>("Isc_Name");
+            public RodzajSchematu Isc_Rodzaj => (RodzajSchematu)Get<int>("Isc_Rodzaj");
+            public int Isc_ImpRodzaj => Get<int>("Isc_ImpRodzaj");
+            public int Isc_ImpTyp => Get<int>("Isc_ImpTyp");
+            public int Isc_ImpKnt => Get<int>("Isc_ImpKnt");
+            public string Isc_ImpMag => Get<string>("Isc_ImpMag");
+            public int Isc_ImpDDF => Get<int>("Isc_ImpDDF");
+            public int Isc_ImpDokCheckIn => Get<int>("Isc_ImpDokCheckIn");
+            public int Isc_ImpFpId => Get<int>("Isc_ImpFpId");
+            public string Isc_Parm1 => Get<string>("Isc_Parm1");
+            public string Isc_Parm2 => Get<string>("Isc_Parm2");
+            public string Isc_Parm3 => Get<string>("Isc_Parm3");
             /// <summary>WHERE text that narrows the rows read from the source database; empty for all.</summary>
-            public string Isc_Warunek { get => Get<string>("Isc_Warunek"); set => Set("Isc_Warunek", value); }
-            public string Isc_PreQuery { get => Get<string>("Isc_PreQuery"); set => Set("Isc_PreQuery", value); }
+            public string Isc_Warunek => Get<string>("Isc_Warunek");
+            public string Isc_PreQuery => Get<string>("Isc_PreQuery");
         }
 
         /// <summary>Result of saving one imported row in the ERP.</summary>
@@ -102,8 +102,7 @@ namespace DokumentLibraryCore
             SqlDataAdapter adapter = new SqlDataAdapter("select * from dbo.ImportSchematy where " + warunek + " order by Isc_Id", conn);
             adapter.SelectCommand.Parameters.AddWithValue(nazwa, wartosc);
             adapter.Fill(ds.ImportSchemat);
-            ImportSchematRow[] wynik = new ImportSchematRow[ds.ImportSchemat.Count];
-            ds.ImportSchemat.Rows.CopyTo(wynik, 0);
+            ImportSchematRow[] wynik = ds.ImportSchemat.ToArray();
             return wynik.Length == 0 ? null : wynik;
         }
 
@@ -111,7 +110,7 @@ namespace DokumentLibraryCore
         /// Fills a typed table from the source database's table of the same name, narrowed by warunek
         /// (WHERE text, empty for all) in which @Id stands for id.
         /// </summary>
-        internal static void wczytaj(DataTable tabela, string warunek, object id = null)
+        public static void wczytaj(DataTable tabela, string warunek, object id = null)
         {
             SqlDataAdapter adapter = new SqlDataAdapter("select * from " + tabela.TableName + (warunek != "" ? " where " + warunek : ""), Erp.remoteConn);
             if (id != null) adapter.SelectCommand.Parameters.AddWithValue("@Id", id);

@@ -127,13 +127,13 @@ namespace CDNBase
             return o;
         }
 
-        /// <summary>The objects of the rows that fit the WHERE text; one object per row in a session.</summary>
-        internal List<Obiekt> Wczytaj(Func<Obiekt> f, string warunek, Obiekt rodzic = null, string fk = null)
+        /// <summary>The objects of the rows that fit the WHERE text (values @p0, @p1 …); one object per row in a session.</summary>
+        internal List<Obiekt> Wczytaj(Func<Obiekt> f, string warunek, Obiekt rodzic = null, string fk = null, params object[] p)
         {
             Obiekt wzor = f();
             var lista = new List<Obiekt>();
             if (wzor.Tabela == null) return lista;
-            foreach (var w in L.Wiersze("select * from CDN." + wzor.Tabela + " where " + warunek + " order by " + wzor.Pk))
+            foreach (var w in L.Wiersze("select * from CDN." + wzor.Tabela + " where " + warunek + " order by " + wzor.Pk, p))
             {
                 string klucz = wzor.Tabela + ":" + w[wzor.Pk];
                 if (!mapa.TryGetValue(klucz, out Obiekt o))
@@ -376,7 +376,7 @@ namespace CDNBase
 
         /// <summary>A currency kept by its symbol.</summary>
         internal CDNHeal.Waluta WalutaWg(string k) =>
-            G<string>(k) == "" ? null : (CDNHeal.Waluta)Sesja.Wczytaj(Fabryka("CDN.Waluty"), "WNa_Symbol = '" + G<string>(k) + "'").FirstOrDefault();
+            G<string>(k) == "" ? null : (CDNHeal.Waluta)Sesja.Wczytaj(Fabryka("CDN.Waluty"), "WNa_Symbol = @p0", null, null, G<string>(k)).FirstOrDefault();
 
         internal void UstawWalute(string k, object w) => S(k, w == null ? null : ((Obiekt)w).W["WNa_Symbol"]);
 
