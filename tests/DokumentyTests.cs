@@ -53,7 +53,7 @@ namespace optimaEdi.Tests
             return I("select max(Knt_KntId) from CDN.Kontrahenci");
         }
 
-        /// <summary>A posted sales invoice of the contractor in warehouse 1, dated days ago, with lines (item, quantity).</summary>
+        /// <summary>A posted sales invoice of the contractor in warehouse 1, dated days ago, with lines (item, quantity) at 10.00 net a piece.</summary>
         private static int Faktura(int knt, int dni, params int[] linie)
         {
             E("insert into CDN.TraNag (TrN_Rodzaj, TrN_TypDokumentu, TrN_Korekta, TrN_Bufor, TrN_Anulowany, TrN_NumerPelny, TrN_PodId, TrN_MagZrdId, TrN_DataDok) " +
@@ -61,8 +61,8 @@ namespace optimaEdi.Tests
             int id = I("select max(TrN_TrNId) from CDN.TraNag");
             for (int i = 0; i < linie.Length; i += 2)
             {
-                E("insert into CDN.TraElem (TrE_TrNId, TrE_Lp, TrE_TwrId, TrE_TwrKod, TrE_Ilosc) values (@p0, @p1, @p2, (select Twr_Kod from CDN.Towary where Twr_TwrId = @p2), @p3)",
-                    id, i / 2 + 1, linie[i], linie[i + 1]);
+                E("insert into CDN.TraElem (TrE_TrNId, TrE_Lp, TrE_TwrId, TrE_TwrKod, TrE_Ilosc, TrE_WartoscNetto, TrE_WartoscNettoWal) " +
+                    "values (@p0, @p1, @p2, (select Twr_Kod from CDN.Towary where Twr_TwrId = @p2), @p3, @p4, @p4)", id, i / 2 + 1, linie[i], linie[i + 1], linie[i + 1] * 10m);
             }
             return id;
         }
@@ -73,8 +73,8 @@ namespace optimaEdi.Tests
         private static void Korekty() =>
             Assert.Empty(Baza.ZamykajOkna(() => new dsDokumentOpt().pobierajZamowieniaKorektyIrealizuj(false, Erp.conn)));
 
-        /// <summary>Corrections of the invoice: their lines as "Rodzaj|item|quantity".</summary>
-        private static List<string> KorektyFaktury(int fs) => W("select TrN_Rodzaj, TrE_TwrId, TrE_Ilosc from CDN.TraNag join CDN.TraElem on TrE_TrNId = TrN_TrNId " +
+        /// <summary>Corrections of the invoice: their lines as "Rodzaj|item|quantity|net value".</summary>
+        private static List<string> KorektyFaktury(int fs) => W("select TrN_Rodzaj, TrE_TwrId, TrE_Ilosc, TrE_WartoscNetto from CDN.TraNag join CDN.TraElem on TrE_TrNId = TrN_TrNId " +
             "where TrN_ZwrId = @p0 order by TrN_TrNId, TrE_Lp", fs);
 
         [Fact]
@@ -103,8 +103,9 @@ namespace optimaEdi.Tests
             int fs = Erp_(dok);
             Assert.Equal(new[] { "302000|0|" + knt + "|2|2024-05-10|2024-05-24|2|EUR|4.3000|FV/7" }, W("select TrN_Rodzaj, TrN_Bufor, TrN_PodId, TrN_FPlId, " +
                 "TrN_DataDok, TrN_Termin, TrN_MagZrdId, TrN_Waluta, TrN_KursL, TrN_NumerObcy from CDN.TraNag where TrN_TrNId = @p0", fs));
-            Assert.Equal(new[] { "1|" + mleko + "|10.0000|10.00|12.30", "2|" + ser + "|2.5000|31.25|33.75" },
-                W("select TrE_Lp, TrE_TwrId, TrE_Ilosc, TrE_WartoscNettoWal, TrE_WartoscBruttoWal from CDN.TraElem where TrE_TrNId = @p0 order by TrE_Lp", fs));
+            // Home-currency values at the document's rate.
+            Assert.Equal(new[] { "1|" + mleko + "|10.0000|10.00|12.30|43.00|52.89", "2|" + ser + "|2.5000|31.25|33.75|134.38|145.12" },
+                W("select TrE_Lp, TrE_TwrId, TrE_Ilosc, TrE_WartoscNettoWal, TrE_WartoscBruttoWal, TrE_WartoscNetto, TrE_WartoscBrutto from CDN.TraElem where TrE_TrNId = @p0 order by TrE_Lp", fs));
         }
 
         [Fact]
@@ -125,7 +126,7 @@ namespace optimaEdi.Tests
 
             // The invoice is not imported again; the correction keeps line 2 only, with its new quantity.
             Assert.Equal(1, I("select count(*) from CDN.TraNag where TrN_Korekta = 0"));
-            Assert.Equal(new[] { "302001|" + b + "|-1.0000" }, KorektyFaktury(fs));
+            Assert.Equal(new[] { "302001|" + b + "|-1.0000|-10.00" }, KorektyFaktury(fs));
             int k = Erp_(kor);
             Assert.Equal("Zwrot B", E("select TrN_Opis from CDN.TraNag where TrN_TrNId = @p0", k));
             Assert.Equal(new[] { fs + "|302|" + k + "|302" }, W("select DoR_ParentId, DoR_ParentTyp, DoR_DokumentId, DoR_DokumentTyp from CDN.DokRelacje"));
@@ -175,8 +176,8 @@ namespace optimaEdi.Tests
 
             Korekty();
 
-            Assert.Equal(new[] { "302001|" + a + "|-3.0000" }, KorektyFaktury(nowa));
-            Assert.Equal(new[] { "302001|" + a + "|-2.0000", "302001|" + b + "|-2.0000" }, KorektyFaktury(starsza));
+            Assert.Equal(new[] { "302001|" + a + "|-3.0000|-30.00" }, KorektyFaktury(nowa));
+            Assert.Equal(new[] { "302001|" + a + "|-2.0000|-20.00", "302001|" + b + "|-2.0000|-20.00" }, KorektyFaktury(starsza));
             Assert.Equal(new[] { "3.0000", "2.0000", "2.0000" }, W("select Kzm_Ilosc from CDN.KorektyZamowien join CDN.TraElem on TrE_TrEId = Kzm_KorEId order by Kzm_Id"));
             int dokumenty = I("select count(*) from CDN.TraNag");
             Korekty();
@@ -197,7 +198,7 @@ namespace optimaEdi.Tests
             {
                 Properties.Settings.Default["KorektyZamowienDniWstecz"] = 0;
             }
-            Assert.Equal(new[] { "302001|" + a + "|-3.0000" }, KorektyFaktury(nowa));
+            Assert.Equal(new[] { "302001|" + a + "|-3.0000|-30.00" }, KorektyFaktury(nowa));
             Assert.Empty(KorektyFaktury(starsza));
         }
 
@@ -212,14 +213,14 @@ namespace optimaEdi.Tests
             // A second order of 2 A gets the 1 A left on the invoice.
             Zamowienie(k, a, 2);
             Korekty();
-            Assert.Equal(new[] { "302001|" + a + "|-2.0000", "302001|" + a + "|-1.0000" }, KorektyFaktury(fs));
+            Assert.Equal(new[] { "302001|" + a + "|-2.0000|-20.00", "302001|" + a + "|-1.0000|-10.00" }, KorektyFaktury(fs));
 
             // The first correction deleted: its link goes, and its 2 A are settled again from the invoice.
             E("delete from CDN.TraElem where TrE_TrNId = @p0", k1);
             E("delete from CDN.TraNag where TrN_TrNId = @p0", k1);
             Korekty();
             Assert.Equal(0, I("select count(*) from CDN.KorektyZamowien where Kzm_KorId = @p0", k1));
-            Assert.Equal(new[] { "302001|" + a + "|-1.0000", "302001|" + a + "|-2.0000" }, KorektyFaktury(fs));
+            Assert.Equal(new[] { "302001|" + a + "|-1.0000|-10.00", "302001|" + a + "|-2.0000|-20.00" }, KorektyFaktury(fs));
         }
 
         [Fact]

@@ -181,11 +181,13 @@ namespace optimaEdi.Tests
             "where Kat_KodSzczegol like '4%' order by Kat_KatID";
 
         [Fact]
-        public void J14_KategorieZPlanuKont()
+        public void J14_KategorieZPlanuKont_PonownieTylkoNowe()
         {
             Nowa();
             Uruchom("kategorie|401|1|1");
-            Assert.Equal(new[] { "401|401|1|401|", "401|401-01|2|401-01|", "401|401-02|2|401-02|" }, W(Erp.conn, Kategorie));
+            E("insert into CDN.Konta (Acc_OObID, Acc_Numer, Acc_Nazwa, Acc_ParId) values (1, '401-03', 'Media', 2)");
+            Uruchom("kategorie|401|1|1");
+            Assert.Equal(new[] { "401|401|1|401|", "401|401-01|2|401-01|", "401|401-02|2|401-02|", "401|401-03|2|401-03|" }, W(Erp.conn, Kategorie));
         }
 
         [Fact]

@@ -191,8 +191,17 @@ namespace CDNBase
                 object[] p = kolumny.Select(k => o.W[k]).ToArray();
                 if (o.Nowy)
                 {
-                    L.Wykonaj("insert into CDN." + o.Tabela + " (" + string.Join(", ", kolumny) + ") values (" +
-                        string.Join(", ", kolumny.Select((k, i) => "@p" + i)) + ")", p);
+                    try
+                    {
+                        L.Wykonaj("insert into CDN." + o.Tabela + " (" + string.Join(", ", kolumny) + ") values (" +
+                            string.Join(", ", kolumny.Select((k, i) => "@p" + i)) + ")", p);
+                    }
+                    catch
+                    {
+                        // A refused object (a code that exists …) does not stay waiting for the next Save.
+                        obiekty.Remove(o);
+                        throw;
+                    }
                     if (o.Int(o.Pk) == null) o.W[o.Pk] = L.Wartosc("select max(" + o.Pk + ") from CDN." + o.Tabela);
                     o.Nowy = false;
                     mapa[o.Tabela + ":" + o.W[o.Pk]] = o;
@@ -200,11 +209,11 @@ namespace CDNBase
                 else
                 {
                     L.Wykonaj("update CDN." + o.Tabela + " set " + string.Join(", ", kolumny.Select((k, i) => k + " = @p" + i)) +
-                        " where " + o.Pk + " = " + o.ID, p);
+                        " where " + o.Pk + " = @p" + p.Length, p.Concat(new object[] { o.ID }).ToArray());
                 }
                 o.Zmiany.Clear();
             }
-            foreach (Obiekt u in o.Usuniete) L.Wykonaj("delete from CDN." + u.Tabela + " where " + u.Pk + " = " + u.ID);
+            foreach (Obiekt u in o.Usuniete) L.Wykonaj("delete from CDN." + u.Tabela + " where " + u.Pk + " = @p0", u.ID);
             o.Usuniete.Clear();
             foreach (Kolekcja k in o.Dzieci.Values)
             {
@@ -256,10 +265,10 @@ namespace CDNBase
         }
 
         internal List<Obiekt> Lista => lista ?? (lista = rodzic != null && rodzic.Nowy ? new List<Obiekt>() :
-            sesja.Wczytaj(fabryka, rodzic == null ? "1 = 1" : fk + " = " + rodzic.ID, rodzic, fk));
+            sesja.Wczytaj(fabryka, rodzic == null ? "1 = 1" : fk + " = @p0", rodzic, fk, rodzic?.ID));
 
         public object this[object Index] => Index is string f
-            ? sesja.Wczytaj(fabryka, rodzic == null ? "(" + f + ")" : fk + " = " + rodzic.ID + " and (" + f + ")", rodzic, fk).FirstOrDefault()
+            ? sesja.Wczytaj(fabryka, rodzic == null ? "(" + f + ")" : fk + " = @p0 and (" + f + ")", rodzic, fk, rodzic?.ID).FirstOrDefault()
             : Lista[Convert.ToInt32(Index)];
 
         public int Count => Lista.Count;
@@ -356,7 +365,7 @@ namespace CDNBase
             if (Ref.TryGetValue(k, out Obiekt o)) return o;
             int? id = Int(k);
             if (id == null) return null;
-            o = Sesja.Wczytaj(f, f().Pk + " = " + id).FirstOrDefault();
+            o = Sesja.Wczytaj(f, f().Pk + " = @p0", null, null, id).FirstOrDefault();
             if (o != null) Ref[k] = o;
             return o;
         }

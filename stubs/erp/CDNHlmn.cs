@@ -123,7 +123,7 @@ namespace CDNHlmn
             set
             {
                 S("TrN_ZwrId", value);
-                DokumentObj org = Korekta == 0 ? null : (DokumentObj)Sesja.Wczytaj(() => new DokumentObj(), "TrN_TrNId = " + value).FirstOrDefault();
+                DokumentObj org = Korekta == 0 ? null : (DokumentObj)Sesja.Wczytaj(() => new DokumentObj(), "TrN_TrNId = @p0", null, null, value).FirstOrDefault();
                 if (org == null) return;
                 foreach (string k in new[] { "TrN_PodId", "TrN_PodmiotTyp", "TrN_OdbId", "TrN_MagZrdId", "TrN_MagDocId", "TrN_TypNB", "TrN_FPlId", "TrN_Waluta", "TrN_KursL", "TrN_KursM", "TrN_DDfId" })
                 {
@@ -131,7 +131,8 @@ namespace CDNHlmn
                 }
                 foreach (Obiekt e in ((Kolekcja)org.Elementy).Lista)
                 {
-                    Obiekt n = ((Kolekcja)Elementy).Dodaj();
+                    ElementObj n = (ElementObj)((Kolekcja)Elementy).Dodaj();
+                    n.Oryginal = (ElementObj)e;
                     foreach (var kv in e.W.Where(kv => kv.Key != e.Pk && kv.Key != e.Fk)) n.S(kv.Key, kv.Value);
                     foreach (string k in new[] { "TrE_Ilosc", "TrE_IloscJM", "TrE_WartoscNetto", "TrE_WartoscBrutto", "TrE_WartoscNettoWal", "TrE_WartoscBruttoWal" })
                     {
@@ -245,22 +246,53 @@ namespace CDNHlmn
             }
         }
         public string TowarOpis { get => G<string>("TrE_TwrOpis"); set => S("TrE_TwrOpis", value); }
-        public double Ilosc { get => G<double>("TrE_Ilosc"); set => S("TrE_Ilosc", value); }
+        public double Ilosc
+        {
+            get => G<double>("TrE_Ilosc");
+            set
+            {
+                S("TrE_Ilosc", value);
+                if (Oryginal != null) ObliczNettoBrutto((double)Math.Round(Oryginal.Kwota * (decimal)value / (decimal)Oryginal.Ilosc, 2), TypNB);
+            }
+        }
         public double IloscJM { get => G<double>("TrE_IloscJM"); set => S("TrE_IloscJM", value); }
         public decimal WartoscBrutto { get => G<decimal>("TrE_WartoscBrutto"); set => S("TrE_WartoscBrutto", value); }
         public decimal WartoscBruttoWal { get => G<decimal>("TrE_WartoscBruttoWal"); set => S("TrE_WartoscBruttoWal", value); }
         public decimal WartoscNetto { get => G<decimal>("TrE_WartoscNetto"); set => S("TrE_WartoscNetto", value); }
         public decimal WartoscNettoWal { get => G<decimal>("TrE_WartoscNettoWal"); set => S("TrE_WartoscNettoWal", value); }
         public decimal Stawka { get => G<decimal>("TrE_Stawka"); set => S("TrE_Stawka", value); }
-        public decimal CenaWWD { get => G<decimal>("TrE_Cena"); set => S("TrE_Cena", value); }
 
-        /// <summary>The amount is gross for TypNB 2, net otherwise; the other one follows from the rate.</summary>
+        /// <summary>On a correction line the price after the correction: the value is the change of the original's.</summary>
+        public decimal CenaWWD
+        {
+            get => G<decimal>("TrE_Cena");
+            set
+            {
+                S("TrE_Cena", value);
+                if (Oryginal != null) ObliczNettoBrutto((double)(Math.Round((decimal)Oryginal.Ilosc * value, 2) - Oryginal.Kwota), TypNB);
+            }
+        }
+
+        /// <summary>A correction's copy of the original's line: its values follow the quantity and price set.</summary>
+        internal ElementObj Oryginal;
+
+        private int TypNB => ((DokumentObj)Rodzic).TypNB;
+
+        /// <summary>The line's amount in the document's currency, gross for TypNB 2, net otherwise.</summary>
+        private decimal Kwota => TypNB == 2 ? WartoscBruttoWal : WartoscNettoWal;
+
+        /// <summary>
+        /// The amount (document's currency) is gross for TypNB 2, net otherwise; the other one follows from the
+        /// VAT rate, the home-currency values from the document's rate (1 when it has none).
+        /// </summary>
         public void ObliczNettoBrutto(double Wartosc, int TypNB)
         {
-            decimal w = (decimal)Wartosc, m = 1 + Stawka / 100;
-            decimal netto = TypNB == 2 ? Math.Round(w / m, 2) : w, brutto = TypNB == 2 ? w : Math.Round(w * m, 2);
-            WartoscNetto = WartoscNettoWal = netto;
-            WartoscBrutto = WartoscBruttoWal = brutto;
+            DokumentObj d = (DokumentObj)Rodzic;
+            decimal w = (decimal)Wartosc, m = 1 + Stawka / 100, kurs = d.KursL > 0 && d.KursM > 0 ? (decimal)d.KursL / d.KursM : 1;
+            WartoscNettoWal = TypNB == 2 ? Math.Round(w / m, 2) : w;
+            WartoscBruttoWal = TypNB == 2 ? w : Math.Round(w * m, 2);
+            WartoscNetto = Math.Round(WartoscNettoWal * kurs, 2);
+            WartoscBrutto = Math.Round(WartoscBruttoWal * kurs, 2);
         }
     }
 
