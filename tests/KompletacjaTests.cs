@@ -63,13 +63,15 @@ namespace optimaEdi.Tests
             Baza.Nowa();
             int p1 = Towar("P1", 1), p2 = Towar("P2", 1), p3 = Towar("P3", 1), c1 = Towar("C1", 0), c2 = Towar("C2", 0);
             foreach (int p in new[] { p1, p2, p3 }) Receptura(p, c1);
+            Baza.Sql(Erp.conn, "update CDN.Towary set Twr_Drobnica = 1 where Twr_TwrId = @p0", p2);
             using (var f = new ZmianyKompletacjiForm())
             {
                 f.Show();
-                // The product list offers finished products only; a product chosen again is listed once.
+                // The product list offers finished products only; a product chosen again is listed once, with the item's Drobnica.
                 Assert.Equal(new[] { "P1", "P2", "P3" }, Wybierz(f, "bWybierzProdukt", "P1", "P2"));
                 Wybierz(f, "bWybierzProdukt", "P1");
-                Assert.Equal(2, ((DataGridView)K(f, "dataGridView1")).Rows.Count);
+                Assert.Equal(new[] { "P1:0", "P2:1" }, ((DataGridView)K(f, "dataGridView1")).Rows.Cast<DataGridViewRow>()
+                    .Select(r => r.Cells["twrKodDataGridViewTextBoxColumn"].Value + ":" + r.Cells["drobnicaDataGridViewTextBoxColumn"].Value).OrderBy(t => t));
                 Assert.Equal(5, Wybierz(f, "bTowar", "C1").Count);
                 Wybierz(f, "bTowar2", "C2");
                 ((RadioButton)K(f, "rZamien")).Checked = true;

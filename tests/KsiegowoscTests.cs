@@ -62,7 +62,7 @@ namespace optimaEdi.Tests
 
         /// <summary>
         /// Runs the action answering each PowtornyImportPytanieForm in turn by the button of the given text
-        /// ("+" before it ticks "remember" first); gives the document numbers asked about.
+        /// ("+" before it ticks "remember" first, "" closes the window); gives the document numbers asked about.
         /// </summary>
         private static List<string> Odpowiadaj(Action akcja, params string[] odpowiedzi)
         {
@@ -74,6 +74,11 @@ namespace optimaEdi.Tests
                 if (f == null) return;
                 string odp = pytania.Count < odpowiedzi.Length ? odpowiedzi[pytania.Count] : "Pomiń";
                 pytania.Add(f.NumerDok);
+                if (odp == "")
+                {
+                    f.Close();
+                    return;
+                }
                 f.Controls.OfType<CheckBox>().Single().Checked = odp.StartsWith("+");
                 f.Controls.OfType<Button>().Single(b => b.Text == odp.TrimStart('+')).PerformClick();
             };
@@ -96,6 +101,7 @@ namespace optimaEdi.Tests
             Vat("FZ/1", "5250001009", "", "2023-12-04", 202312, "przelew", "TOWARY:1000:50", ":100:0");
             Vat("FZ/2", "", "BETA", "2023-12-10", 0, "gotówka", "TOWARY:200:0");
             Vat("FZ/0", "", "BETA", "2023-11-10", 0, "gotówka");
+            Z("update CDN.VatNag set VaN_Rejestr = '' where VaN_Dokument = 'FZ/2'");
             Uruchom("schemat|VAT");
             // One portion per record, each after a fresh login; logged out after the last.
             Assert.Null(Program.ERP.Login);
@@ -103,6 +109,14 @@ namespace optimaEdi.Tests
             Assert.Equal(new[] { "1|1000.00|TOWARY", "1|100.00|", "2|200.00|TOWARY" },
                 W(Erp.conn, "select VaT_VaNID, VaT_Netto, Kat_KodSzczegol from CDN.VatTab left join CDN.Kategorie on Kat_KatID = VaT_KatID order by VaT_VaTID"));
             Assert.Equal(new[] { "50.00|K_TOWARY" }, W(Erp.conn, KwotyDod));
+            // An empty register takes the schema's default.
+            Assert.Equal(new[] { "ZAKUP", "ZAKUP" }, W(Erp.conn, "select VaN_Rejestr from CDN.VatNag"));
+
+            // Run again (a new start of the program): the records not changed since are replaced, none is there twice.
+            Program.ERP.LogIn();
+            Uruchom("schemat|VAT");
+            Assert.Equal(new[] { "FZ/1|ALFA|2023-12-04|2023-12-31|przelew", "FZ/2|BETA|2023-12-10||gotówka" }, W(Erp.conn, Rejestry));
+            Assert.Equal(3, W(Erp.conn, "select * from CDN.VatTab").Count);
         }
 
         [Fact]
@@ -151,9 +165,9 @@ namespace optimaEdi.Tests
             Uruchom("schemat|DEK");
             E("update CDN.DekretyNag set DeN_TS_Zmiany = '2099-01-01' where DeN_IdentKsieg in ('A', 'B', 'C')");
 
-            List<string> pytania = Odpowiadaj(() => Uruchom("schemat|DEK"), "Usuń i zastąp", "+Pomiń");
-            // Asked for A and B; "remember" answers C; D, not changed, is replaced without asking.
-            Assert.Equal(new[] { "A", "B" }, pytania);
+            List<string> pytania = Odpowiadaj(() => Uruchom("schemat|DEK"), "Usuń i zastąp", "", "+Pomiń");
+            // Asked for A, B (closed without an answer: kept) and C; D, not changed, is replaced without asking.
+            Assert.Equal(new[] { "A", "B", "C" }, pytania);
             Assert.Equal(new[] { "2|B", "3|C", "5|A", "6|D" }, W(Erp.conn, "select DeN_DeNId, DeN_IdentKsieg from CDN.DekretyNag order by DeN_DeNId"));
             Assert.Equal(new[] { "2", "3" }, W(Erp.conn, "select ImE_DokId from dbo.ImpElem where ImE_Stan = 1 order by ImE_DokId"));
             Assert.Equal(4, W(Erp.conn, "select * from CDN.DekretyElem").Count);

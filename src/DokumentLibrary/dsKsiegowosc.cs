@@ -167,7 +167,8 @@ namespace DokumentLibrary
             public int VaN_Typ => Get<int>("VaN_Typ");
             public string VaN_KntNip => Get<string>("VaN_KntNip");
             public string VaN_KntKod => Get<string>("VaN_KntKod");
-            public string VaN_Rejestr => Get<string>("VaN_Rejestr");
+            /// <summary>Empty: the schema's default register (DefaultRejestrVAT).</summary>
+            public string VaN_Rejestr => Get<string>("VaN_Rejestr") == "" ? DefaultRejestrVAT : Get<string>("VaN_Rejestr");
             public int VaN_DeklRokMies => Get<int>("VaN_DeklRokMies");
             public DateTime VaN_DataWys => Get<DateTime>("VaN_DataWys");
             public DateTime VaN_DataZap => Get<DateTime>("VaN_DataZap");

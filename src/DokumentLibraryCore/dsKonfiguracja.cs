@@ -4,6 +4,6 @@ namespace DokumentLibraryCore
     public class dsKonfiguracja
     {
         /// <summary>Symbol of the ERP's default warehouse.</summary>
-        public static string MagDef = "MAGAZYN";
+        public static string MagDef = "";
     }
 }

@@ -40,6 +40,8 @@ namespace optimaEdi
             Controls.Add(zapamietaj);
             dodajPrzycisk("Usuń i zastąp", Odpowiedz.Kasowanie_Podmien, 12);
             dodajPrzycisk("Pomiń", Odpowiedz.Pomin, 140);
+            // A window closed without an answer keeps the document.
+            VisibleChanged += (s, e) => { if (Visible) Odp = Odpowiedz.Pomin; };
         }
 
         private void dodajPrzycisk(string tekst, Odpowiedz odpowiedz, int left)

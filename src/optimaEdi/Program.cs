@@ -14,15 +14,15 @@ namespace optimaEdi
         /// <summary>The ERP of the running program (also Erp.ERP).</summary>
         public static ErpProgramu ERP;
 
-        const string Komendy = @"optimaEdi <job> ...
-  kompletacja                                  recipe changes (window)
-  schemat ""<name>""                             runs the import schema of that name
-  korekty                                      settles order corrections
-  plany                                        imports purchase plans
-  umowy <file> <month>                         contract additions from a file
-  dodatki <file> <list id> <component id>      payroll component values from a file
-  kategorie <account> <period> <type> [nizej]  categories from the chart of accounts
-  schematy4|kregi4|grupy4 [<account>] <period> class-4 posting schemes, cost circles, cost groups";
+        const string Komendy = @"optimaEdi <zadanie> ...
+  kompletacja                                    zmiany receptur (okno)
+  schemat ""<nazwa>""                              uruchamia schemat importu o tej nazwie
+  korekty                                        rozlicza korekty zamówień
+  plany                                          importuje plany zakupów
+  umowy <plik> <miesiąc>                         umowy zlecenia z pliku
+  dodatki <plik> <id listy płac> <id składnika>  dodatki do wypłat z pliku
+  kategorie <konto> <okres> <typ> [nizej]        kategorie z planu kont
+  schematy4|kregi4|grupy4 [<konto>] <okres>      schematy księgowań, kręgi i grupy kosztów zespołu 4";
 
         [STAThread]
         static void Main(string[] args)
@@ -34,6 +34,7 @@ namespace optimaEdi
             }
             Log.Plik = Settings.Default.LogPlik;
             dsSchematyImportu.IdSchematuKorekt = Settings.Default.ZamowieniaKorektySchemat;
+            dsKonfiguracja.MagDef = Settings.Default.MagDef;
             ERP = new ErpProgramu(Settings.Default.ErpConnectionString, Settings.Default.ZrodloConnectionString);
             ERP.PolaczSql();
             ERP.LogIn();

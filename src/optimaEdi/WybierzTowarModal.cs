@@ -28,7 +28,7 @@ namespace optimaEdi
 
         // Stock from the warehouse documents (receipts PW, PZ add, issues RW, WZ take away): StanMG in the
         // default warehouse, StanPR in the others; Cena is the net price of the item's default price kind.
-        private const string sql = @"select Twr_TwrId as TwrId, Twr_Kod as TwrKod, Twr_Nazwa as TwrNazwa, 0 as Drobnica,
+        private const string sql = @"select Twr_TwrId as TwrId, Twr_Kod as TwrKod, Twr_Nazwa as TwrNazwa, Twr_Drobnica as Drobnica,
  isnull((select sum(case when TrN_TypDokumentu in (303, 307) then TrE_Ilosc else -TrE_Ilosc end) from CDN.TraElem join CDN.TraNag on TrN_TrNId = TrE_TrNId
   where TrE_TwrId = Twr_TwrId and TrN_TypDokumentu in (303, 304, 306, 307) and TrN_Anulowany = 0 and TrN_MagZrdId in (select Mag_MagId from CDN.Magazyny where Mag_Symbol = @Mag)), 0) as StanMG,
  isnull((select sum(case when TrN_TypDokumentu in (303, 307) then TrE_Ilosc else -TrE_Ilosc end) from CDN.TraElem join CDN.TraNag on TrN_TrNId = TrE_TrNId

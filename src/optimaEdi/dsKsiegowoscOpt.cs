@@ -442,6 +442,7 @@ namespace optimaEdi
                     Sesja.Save();
                 }
                 DokumentLibraryCore.Log.LogAdd("Dodaje informacje do Loga importu " + row.VaN_Dokument, 0, "", 0);
+                dodajImportDoLoga(dsKsiegowosc.RodzajImportu.VAT, row.VaN_VaNID, RejestrVAT.ID, impSesja, dsKsiegowosc.StanImportu.ZAIMPORTOWANY);
                 DokumentLibraryCore.Log.LogAdd("Dokument dodany " + row.VaN_Dokument, 0, "", 0);
 
 

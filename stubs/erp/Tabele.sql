@@ -14,7 +14,7 @@ CREATE TABLE CDN.Towary (Twr_TwrId INT IDENTITY(1,1) PRIMARY KEY, Twr_Typ INT DE
     Twr_Kod NVARCHAR(50), Twr_Nazwa NVARCHAR(255), Twr_SWW NVARCHAR(20), Twr_EAN NVARCHAR(20), Twr_Stawka DECIMAL(5,2),
     Twr_StawkaZak DECIMAL(5,2), Twr_StawkaVat NVARCHAR(10), Twr_StawkaVatZak NVARCHAR(10), Twr_NumerCeny INT, Twr_JM NVARCHAR(20),
     Twr_KntId INT, Twr_KodDostawcy NVARCHAR(50), Twr_IloscMin DECIMAL(15,4), Twr_IloscMax DECIMAL(15,4),
-    Twr_IloscZam DECIMAL(15,4), Twr_TwGGIDNumer INT)
+    Twr_IloscZam DECIMAL(15,4), Twr_TwGGIDNumer INT, Twr_Drobnica INT DEFAULT 0)
 GO
 CREATE TABLE CDN.TwrEan (TwE_TwEId INT IDENTITY(1,1) PRIMARY KEY, TwE_TwrId INT, TwE_EAN NVARCHAR(20))
 GO

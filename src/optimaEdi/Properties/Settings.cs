@@ -31,6 +31,10 @@ namespace optimaEdi.Properties
         [ApplicationScopedSetting, DefaultSettingValue("0")]
         public int ZamowieniaKorektySchemat => (int)this["ZamowieniaKorektySchemat"];
 
+        /// <summary>Symbol of the ERP's default warehouse.</summary>
+        [ApplicationScopedSetting, DefaultSettingValue("MAGAZYN")]
+        public string MagDef => (string)this["MagDef"];
+
         /// <summary>Order corrections older than this many days are left out (0: all).</summary>
         [ApplicationScopedSetting, DefaultSettingValue("0")]
         public int KorektyZamowienDniWstecz => (int)this["KorektyZamowienDniWstecz"];
