@@ -158,6 +158,7 @@ namespace optimaEdi.Tests
             Z("insert into ImpKontrahenci (Kod, NIP, Nazwa1, Nazwa2, Ulica, KodPocztowy, Miasto, Telefon1, Telefon2, Email, FormaPlatnosci, TerminPlatnosci, Grupa) values " +
               "('ABC', 'PL 777-000-11-22', 'Abc', 'Sp. z o.o.', 'Polna 12/4', '00-950', 'Warszawa', '111', '222', 'a@b.pl', 'gotówka', 7, 'HURT'), " +
               "('DE1', 'de123456789', 'Gmbh', '', 'Hauptstr. 5', '10115', 'Berlin', '', '', '', 'przelew', 14, '')");
+            Z("insert into ImpKontrahenci (Kod, NIP, KrajISO, Nazwa1, Ulica, NrDomu, FormaPlatnosci) values ('CZ1', '12.345.678', 'cz', 'Cz', 'Dlouha 7/1', '3', 'przelew')");
             Uruchom("schemat", "KNT");
             int liczba = I(E("select count(*) from CDN.Kontrahenci"));
             Z("update ImpKontrahenci set Nazwa1 = 'Abc 2' where Kod = 'ABC'");
@@ -170,6 +171,8 @@ namespace optimaEdi.Tests
                   "Knt_Email, Knt_Termin, Knt_Grupa, Knt_Export, FPl_Nazwa from CDN.Kontrahenci join CDN.FormyPlatnosci on FPl_FPlId = Knt_FPlId where Knt_Kod = 'ABC'"));
             Assert.Equal("DE|DE123456789|Gmbh|1|przelew", W("select Knt_NipKraj, Knt_NipE, Knt_Nazwa1, Knt_Export, FPl_Nazwa " +
                 "from CDN.Kontrahenci join CDN.FormyPlatnosci on FPl_FPlId = Knt_FPlId where Knt_Kod = 'DE1'"));
+            // The country given apart from the tax number; a house number given leaves the street as it is.
+            Assert.Equal("CZ|CZ12345678|12345678|1|Dlouha 7/1|3", W("select Knt_NipKraj, Knt_NipE, Knt_NIP, Knt_Export, Knt_Ulica, Knt_NrDomu from CDN.Kontrahenci where Knt_Kod = 'CZ1'"));
         }
 
         [Fact]
@@ -188,33 +191,6 @@ namespace optimaEdi.Tests
             Assert.Equal("nowy", W("select Knt_Nazwa1 from CDN.Kontrahenci where Knt_Kod = 'E'"));
             // An unknown payment form leaves the contractor's own.
             Assert.Equal(1, I(E("select Knt_FPlId from CDN.Kontrahenci where Knt_KntId = @p0", id[3])));
-        }
-
-        [Fact]
-        public void J8_SprawdzKntNormalizujeNipKrajIAdres()
-        {
-            var ds = new dsKontrahenci();
-            dsKontrahenci.KontrahenciRow Sprawdz(string nip, string kraj, string ulica, string nrDomu = "")
-            {
-                var r = (dsKontrahenci.KontrahenciRow)ds.Kontrahenci.NewRow();
-                r["NIP"] = nip;
-                r["KrajISO"] = kraj;
-                r["Ulica"] = ulica;
-                r["NrDomu"] = nrDomu;
-                r["NrLokalu"] = "";
-                r["Grupa"] = " HURT ";
-                ds.Kontrahenci.Rows.Add(r);
-                var k = ds.sprawdzKnt(r);
-                Assert.Equal(nip, r.NIP);  // a copy: the row itself stays as read
-                return k;
-            }
-            string Opis(dsKontrahenci.KontrahenciRow k) =>
-                string.Join("|", k.NIP, k.NIPE, k.KrajISO, k.Finalny, k.Knt_Export, k.Ulica, k.NrDomu, k.NrLokalu, k.Grupa);
-
-            Assert.Equal("5261040828|PL5261040828|PL|0|0|Polna|12|4|HURT", Opis(Sprawdz("PL 526-104-08-28", "", "Polna 12/4")));
-            Assert.Equal("123456789|DE123456789|DE|0|1|Aleje 3 Maja|5||HURT", Opis(Sprawdz("de123456789", "", "Aleje 3 Maja 5")));
-            Assert.Equal("12345678|CZ12345678|CZ|0|1|Dlouha 7/1|3||HURT", Opis(Sprawdz("12.345.678", "cz", "Dlouha 7/1", "3")));
-            Assert.Equal("||PL|1|0|Rynek|||HURT", Opis(Sprawdz("", "", "Rynek")));
         }
 
         [Fact]

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Data;
 using System.Data.SqlClient;
 using System.Reflection;
-using System.Windows.Forms;
 
 namespace DokumentLibraryCore
 {
@@ -69,7 +68,7 @@ namespace DokumentLibraryCore
         /// <summary>
         /// Imports the source documents the schema selects (Isc_Warunek) and not imported before: each
         /// becomes a new document saved by saveToERP and logged in dbo.ImportDokumentow; with Isc_Parm3
-        /// "CRM:…" the saved documents get a CRM task. The list and the progress show when asked.
+        /// "CRM:…" the saved documents get a CRM task.
         /// </summary>
         public void importujZodleglejBazy(dsSchematyImportu.ImportSchematRow schemat, bool pokazListe, bool pokazPostep, dokForm lista, ImportZdalnyForm postep)
         {
@@ -77,25 +76,9 @@ namespace DokumentLibraryCore
             Naglowek.Clear();
             dsSchematyImportu.wczytaj(Naglowek, schemat.Isc_Warunek.Trim());
             Log.LogAdd("Schemat " + schemat.Isc_Name + ", dokumentów w bazie źródłowej: " + Naglowek.Count);
-            if (pokazListe)
-            {
-                lista.Lista.DataSource = Naglowek;
-                lista.ShowDialog();
-            }
-            if (pokazPostep)
-            {
-                postep.Postep.Maximum = Naglowek.Count;
-                postep.Show();
-            }
-
             List<dsSchematyImportu.ImportResoult> wyniki = new List<dsSchematyImportu.ImportResoult>();
             foreach (NaglowekRow r in Naglowek)
             {
-                if (pokazPostep)
-                {
-                    postep.Postep.PerformStep();
-                    Application.DoEvents();
-                }
                 if (Convert.ToInt32(Erp.Polecenie(Erp.conn, "select count(*) from dbo.ImportDokumentow where Imd_ZrodloId = @p0 and Imd_TrNId <> 0", r.TrN_TrNId)) > 0)
                 {
                     continue;
@@ -120,11 +103,6 @@ namespace DokumentLibraryCore
                     wyniki.Add(wynik);
                 }
             }
-            if (pokazPostep)
-            {
-                postep.Close();
-            }
-
             if (wyniki.Count > 0 && schemat.Isc_Parm3.StartsWith("CRM:"))
             {
                 dsSchematyImportu.ImportResoult crm = addCRMTask(false, wyniki, schemat);

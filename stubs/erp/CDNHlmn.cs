@@ -92,8 +92,6 @@ namespace CDNHlmn
         {
         }
 
-        internal override string[] Kaskada => new[] { "TraElem.TrE_TrNId" };
-
         internal override void Utworzony()
         {
             DataDok = DateTime.Today;
