@@ -34,7 +34,6 @@ class Db : IDisposable
     readonly Action<Res> emit;
     readonly List<string> S = new();
     public Dictionary<string, object> V = new(StringComparer.OrdinalIgnoreCase);
-    bool noCount;
 
     public Db(string file, Action<Res> emit)
     {
@@ -62,17 +61,17 @@ class Db : IDisposable
 
     static string Unit(string u) => u.ToLowerInvariant() switch
     {
-        "yy" or "yyyy" or "year" => "y", "mm" or "m" or "month" => "M", "dd" or "d" or "day" => "d", _ => throw new SqlErr("Unsupported date part " + u)
+        "yy" or "yyyy" or "year" => "y", "dd" or "d" or "day" => "d", _ => throw new SqlErr("Unsupported date part " + u)
     };
 
-    static DateTime Add(string u, DateTime t, int n) => Unit(u) switch { "y" => t.AddYears(n), "M" => t.AddMonths(n), _ => t.AddDays(n) };
+    static DateTime Add(string u, DateTime t, int n) => Unit(u) switch { "y" => t.AddYears(n), _ => t.AddDays(n) };
 
     static long Diff(string u, DateTime a, DateTime b) => Unit(u) switch
     {
-        "y" => b.Year - a.Year, "M" => (b.Year - a.Year) * 12 + b.Month - a.Month, _ => (long)(b.Date - a.Date).TotalDays
+        "y" => b.Year - a.Year, _ => (long)(b.Date - a.Date).TotalDays
     };
 
-    // T-SQL LIKE (%, _, [..]) without regard to case, also for Polish letters.
+    // T-SQL LIKE (%, _) without regard to case, also for Polish letters.
     static bool Like(string p, string v)
     {
         Regex r;
@@ -83,10 +82,8 @@ class Db : IDisposable
                 for (int i = 0; i < p.Length; i++)
                 {
                     char ch = p[i];
-                    int e = ch == '[' ? p.IndexOf(']', i + 1) : -1;
                     if (ch == '%') sb.Append(".*");
                     else if (ch == '_') sb.Append('.');
-                    else if (e > i + 1) { var cl = p.Substring(i + 1, e - i - 1); sb.Append('[').Append(cl[0] == '^' ? "^" + Regex.Escape(cl.Substring(1)) : Regex.Escape(cl)).Append(']'); i = e; }
                     else sb.Append(Regex.Escape(ch.ToString()));
                 }
                 Likes[p] = r = new Regex(sb.Append('$').ToString(), IS | RegexOptions.CultureInvariant);
@@ -162,18 +159,14 @@ class Db : IDisposable
 
     static bool Starts(string w, string first, string prev, HashSet<string> seen)
     {
-        if (first is "BEGIN" or "END" or "ELSE") return true;
+        if (first is "BEGIN" or "END") return true;
         switch (w)
         {
-            case "IF":
-                return prev is not ("TABLE" or "VIEW" or "INDEX" or "PROC" or "PROCEDURE");
-            case "BEGIN": case "END": case "ELSE": case "INSERT": case "UPDATE": case "DELETE": case "DECLARE":
-            case "EXEC": case "EXECUTE": case "CREATE": case "DROP": case "PRINT": case "USE":
+            case "BEGIN": case "END": case "INSERT": case "UPDATE": case "DELETE":
+            case "EXEC": case "EXECUTE": case "CREATE": case "DROP":
                 return true;
             case "SELECT": // INSERT … SELECT and CREATE VIEW … AS SELECT go on; UNION etc. too
                 return (first != "INSERT" || seen.Contains("VALUES")) && first != "CREATE" && prev is not ("UNION" or "ALL" or "EXCEPT" or "INTERSECT" or "AS");
-            case "SET": // UPDATE … SET goes on
-                return first != "UPDATE" || seen.Contains("SET");
         }
         return false;
     }
@@ -195,24 +188,16 @@ class Db : IDisposable
     // T-SQL -> SQLite on masked text.
     static string Translate(string m)
     {
-        m = Regex.Replace(m, @"@@IDENTITY\b|\bSCOPE_IDENTITY\s*\(\s*\)", "last_insert_rowid()", IS);
         m = Regex.Replace(m, @"(?<![\w\].@#$])(?:\[(?:CDN|dbo)\]|(?:CDN|dbo)\b)\s*\.\s*(?=[\[\w])", "", IS);
         m = Regex.Replace(m, @"\bISNULL\s*\(", "ifnull(", IS);
-        m = Regex.Replace(m, @"\bDEFAULT\s*(?:(?<o>\()\s*)*(?:GETDATE\s*\(\s*\)|CURRENT_TIMESTAMP)(?:\s*(?<-o>\)))*(?(o)(?!))", "DEFAULT (" + Now + ")", IS);
-        m = Regex.Replace(m, @"\bGETDATE\s*\(\s*\)|\bCURRENT_TIMESTAMP\b", Now, IS);
+        m = Regex.Replace(m, @"\bDEFAULT\s*(?:(?<o>\()\s*)*CURRENT_TIMESTAMP(?:\s*(?<-o>\)))*(?(o)(?!))", "DEFAULT (" + Now + ")", IS);
+        m = Regex.Replace(m, @"\bCURRENT_TIMESTAMP\b", Now, IS);
         m = Regex.Replace(m, @"\b(DATEADD|DATEDIFF)\s*\(\s*(\w+)\s*,", "$1('$2',", IS);
         m = Regex.Replace(m, @"^\s*DELETE\s+(?!FROM\b)", "DELETE FROM ", IS);
-        m = Regex.Replace(m, @"\+\s*(?=\u0001)|(?<=\u0001\d+\u0001)\s*\+", " || ");
-        for (Match t; (t = Regex.Match(m, @"\bSELECT(\s+DISTINCT)?\s+TOP\s*\(?\s*(\d+)\s*\)?", IS)).Success;)
-        {
-            int e = t.Index + t.Length, d = 0;
-            for (; e < m.Length && (d > 0 || m[e] != ')') && (d > 0 || m[e] != ';'); e++) d += m[e] == '(' ? 1 : m[e] == ')' ? -1 : 0;
-            m = m.Substring(0, t.Index) + "SELECT" + t.Groups[1].Value + " " + m.Substring(t.Index + t.Length, e - t.Index - t.Length) + " LIMIT " + t.Groups[2].Value + m.Substring(e);
-        }
-        if (Regex.IsMatch(m, @"^\s*(CREATE|ALTER)\s+TABLE\b", IS))
+        if (Regex.IsMatch(m, @"^\s*CREATE\s+TABLE\b", IS))
         {
             m = Regex.Replace(m, @"\bINT\s+IDENTITY\s*(?:\(\s*\d+\s*,\s*\d+\s*\))?\s+PRIMARY\s+KEY", "INTEGER PRIMARY KEY AUTOINCREMENT", IS);
-            m = Regex.Replace(m, @"(?<=[\w\]""]\s+)(?:N?VARCHAR|N?CHAR|NTEXT|TEXT|SYSNAME)\b(?:\s*\(\s*(?:\d+|MAX)\s*\))?", x => Regex.Replace(x.Value, @"\s*\(\s*MAX\s*\)", "", IS) + " COLLATE NOCASE", IS);
+            m = Regex.Replace(m, @"(?<=[\w\]""]\s+)(?:N?VARCHAR|N?CHAR|NTEXT|TEXT|SYSNAME)\b(?:\s*\(\s*\d+\s*\))?", x => x.Value + " COLLATE NOCASE", IS);
         }
         return m;
     }
@@ -221,58 +206,27 @@ class Db : IDisposable
     public void Batch(string text)
     {
         var m = Mask(text);
-        if (Regex.IsMatch(m, @"^\s*(CREATE|ALTER)\s+(OR\s+ALTER\s+)?PROC(EDURE)?\b", IS)) CreateProc(m);
+        if (Regex.IsMatch(m, @"^\s*CREATE\s+PROC(EDURE)?\b", IS)) CreateProc(m);
         else if (Regex.IsMatch(m, @"^\s*CREATE\s+VIEW\b", IS)) Run(m);
         else RunAll(Split(m));
     }
 
     void RunAll(List<string> s)
     {
-        for (int i = 0; i < s.Count;) Step(s, ref i, false);
+        for (int i = 0; i < s.Count;) Step(s, ref i);
     }
 
-    void Step(List<string> s, ref int i, bool skip)
+    void Step(List<string> s, ref int i)
     {
         var st = s[i++];
         var w = Word(st);
         if (w == "BEGIN")
         {
-            while (i < s.Count && Word(s[i]) != "END") Step(s, ref i, skip);
+            while (i < s.Count && Word(s[i]) != "END") Step(s, ref i);
             i++;
         }
-        else if (w == "IF")
-        {
-            bool ok = !skip && Scalar("CASE WHEN " + st.Substring(st.IndexOf("IF", StringComparison.OrdinalIgnoreCase) + 2) + " THEN 1 ELSE 0 END") is long l && l == 1;
-            if (i < s.Count) Step(s, ref i, skip || !ok);
-            if (i < s.Count && Word(s[i]) == "ELSE") { i++; if (i < s.Count) Step(s, ref i, skip || ok); }
-        }
-        else if (!skip) Exec(st, w);
-    }
-
-    void Exec(string st, string w)
-    {
-        switch (w)
-        {
-            case "DECLARE":
-                foreach (var d in Commas(Regex.Replace(st, @"^\s*DECLARE\s+", "", IS)))
-                {
-                    var x = Regex.Match(d, @"^\s*(@\w+)\s+(?:AS\s+)?\w+(?:\s*\([^)]*\))?\s*(?:=\s*(.*))?$", IS);
-                    if (!x.Success) throw new SqlErr("Unsupported DECLARE: " + Unmask(d));
-                    V[x.Groups[1].Value] = x.Groups[2].Success ? Scalar(x.Groups[2].Value) : null;
-                }
-                return;
-            case "SET":
-                var y = Regex.Match(st, @"^\s*SET\s+(@\w+)\s*=\s*(.*)$", IS);
-                if (y.Success) V[y.Groups[1].Value] = Scalar(y.Groups[2].Value);
-                else if (Regex.IsMatch(st, @"^\s*SET\s+NOCOUNT\s+(ON|OFF)\s*$", IS)) noCount = Regex.IsMatch(st, @"\bON\s*$", IS);
-                return;
-            case "EXEC": case "EXECUTE":
-                Call(st);
-                return;
-            case "USE": case "PRINT":
-                return;
-        }
-        Run(st);
+        else if (w is "EXEC" or "EXECUTE") Call(st);
+        else Run(st);
     }
 
     object Scalar(string expr)
@@ -286,14 +240,12 @@ class Db : IDisposable
         var r = Query(Unmask(Translate(st)));
         if (r.N == null && Regex.IsMatch(r.D[0], @"^\s*(INSERT|UPDATE|DELETE|REPLACE)\b", IS)) r.Count = raw.sqlite3_changes(h);
         if (r.N == null) r.D = null;
-        if (noCount && r.N == null) r.Count = -1;
         emit(r);
     }
 
     // Prepares one SQLite statement, binds @names from V, returns its rows (N, D = column names and declared types).
     Res Query(string sql)
     {
-        if (Environment.GetEnvironmentVariable("SQLSERVER_TRACE") == "1") Console.Error.WriteLine("sql: " + sql.Trim());
         if (raw.sqlite3_prepare_v2(h, sql, out var st, out string _) != 0) throw new SqlErr(raw.sqlite3_errmsg(h).utf8_to_string());
         using (st)
         {
@@ -352,14 +304,14 @@ class Db : IDisposable
 
     void CreateProc(string m)
     {
-        var x = Regex.Match(m, @"^\s*(?:CREATE|ALTER)\s+(?:OR\s+ALTER\s+)?PROC(?:EDURE)?\s+" + QNm + @"(.*?)\bAS\b(.*)$", IS);
+        var x = Regex.Match(m, @"^\s*CREATE\s+PROC(?:EDURE)?\s+" + QNm + @"(.*?)\bAS\b(.*)$", IS);
         if (!x.Success) throw new SqlErr("Incorrect syntax near 'PROCEDURE'.");
         var ps = new List<string>();
         var pt = x.Groups[2].Value.Trim();
         if (pt.StartsWith('(') && pt.EndsWith(')')) pt = pt.Substring(1, pt.Length - 2);
         foreach (var a in Commas(pt))
         {
-            var y = Regex.Match(a, @"^\s*(@\w+)[^=]*?(?:=\s*(.*?))?\s*(?:\b(?:OUT|OUTPUT|READONLY)\b)?\s*$", IS);
+            var y = Regex.Match(a, @"^\s*(@\w+)[^=]*?(?:=\s*(.*?))?\s*$", IS);
             ps.Add(y.Groups[1].Value + (y.Groups[2].Success ? "=" + Unmask(y.Groups[2].Value) : ""));
         }
         Procs();
@@ -379,7 +331,7 @@ class Db : IDisposable
         int k = 0;
         foreach (var a in Commas(x.Groups[2].Value))
         {
-            var e = Regex.Replace(a, @"\s+OUT(PUT)?\s*$", "", IS).Trim();
+            var e = a.Trim();
             var n = Regex.Match(e, @"^(@\w+)\s*=\s*(.+)$", IS);
             if (!n.Success && k >= ps.Length) throw new SqlErr("Procedure or function " + name + " has too many arguments specified.");
             var pn = n.Success ? n.Groups[1].Value : ps[k++].Split('=')[0];
@@ -392,9 +344,9 @@ class Db : IDisposable
             if (!nv.ContainsKey(pn))
                 nv[pn] = p.Contains('=') ? Scalar(Mask(p.Substring(p.IndexOf('=') + 1))) : throw new SqlErr("Procedure or function '" + name + "' expects parameter '" + pn + "', which was not supplied.");
         }
-        var (save, nc) = (V, noCount);
+        var save = V;
         V = nv;
         try { RunAll(Split(Mask((string)pr.R[0][1]))); }
-        finally { (V, noCount) = (save, nc); }
+        finally { V = save; }
     }
 }

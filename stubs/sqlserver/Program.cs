@@ -11,7 +11,7 @@ using System.Text.RegularExpressions;
 
 static class Program
 {
-    enum K { I4, I8, Bit, Flt, Dec, Dt, Nv, Max, None }
+    enum K { I4, Bit, Flt, Dec, Dt, Nv, None }
 
     static readonly object Lock = new();
     static readonly byte[] Coll = { 0x15, 0x04, 0xD0, 0x00, 0x00 }; // Polish_CI_AS: LCID 1045, code page 1250
@@ -142,7 +142,6 @@ static class Program
                     Exec(w, cat, false, db => db.Batch(sql));
                 }
                 else if (type == 0x03) Rpc(w, m, cat);
-                else if (type == 0x06) Done(w, 0xFD, 0x20, 0, 0);
                 else Done(w, 0xFD, 0, 0, 0);
                 w.Flush();
                 Send(s, ((MemoryStream)w.BaseStream).ToArray(), type == 0x12 ? 4096 : size);
@@ -153,18 +152,15 @@ static class Program
         catch (Exception e) { Log("connection error: " + e); }
     }
 
-    // RPC: sp_executesql (proc id 10) with @stmt, @params and the values; or a stored procedure by name.
+    // RPC: sp_executesql (proc id 10) with @stmt, @params and the values.
     static void Rpc(BinaryWriter w, byte[] m, string cat)
     {
-        int p = BitConverter.ToInt32(m, 0), nl = BitConverter.ToUInt16(m, p), id = 0;
-        string proc = null;
-        p += 2;
-        if (nl == 0xFFFF) { id = BitConverter.ToUInt16(m, p); p += 2; }
-        else { proc = U.GetString(m, p, nl * 2); p += nl * 2; }
-        p += 2;
+        int p = BitConverter.ToInt32(m, 0), id = BitConverter.ToUInt16(m, p) == 0xFFFF ? BitConverter.ToUInt16(m, p + 2) : -1;
+        p += 6;
         var ps = new List<(string, object)>();
         Exec(w, cat, true, db =>
         {
+            if (id != 10) throw new SqlErr("Unsupported RPC: only sp_executesql by procedure id");
             while (p < m.Length && m[p] != 0x80 && m[p] != 0xFF)
             {
                 int l = m[p++];
@@ -173,9 +169,7 @@ static class Program
                 ps.Add((n, Val(m, ref p)));
             }
             foreach (var (n, v) in ps) if (n != "") db.V[n] = v;
-            if (id == 10 || string.Equals(proc, "sp_executesql", StringComparison.OrdinalIgnoreCase)) db.Batch((string)ps[0].Item2);
-            else if (proc != null) db.Batch("EXEC " + proc + " " + string.Join(", ", ps.Select(x => x.Item1 + " = " + x.Item1)));
-            else throw new SqlErr("Unsupported RPC procedure id " + id);
+            db.Batch((string)ps[0].Item2);
         });
     }
 
@@ -208,7 +202,7 @@ static class Program
                 if (l == 0) return null;
                 var v = (decimal)new BigInteger(b.AsSpan(o + 1, l - 1), true) / Pow10(sc);
                 return b[o] == 1 ? v : -v;
-            case 0xE7: case 0xEF: case 0xA7: case 0xAF: // N/VARCHAR, N/CHAR
+            case 0xE7: // NVARCHAR
                 int max = BitConverter.ToUInt16(b, p);
                 p += 7;
                 var ms = new MemoryStream();
@@ -228,19 +222,10 @@ static class Program
                     ms.Write(b, p, l);
                     p += l;
                 }
-                return Txt(t, ms.ToArray());
-            case 0x63: case 0x23: // NTEXT, TEXT (sp_executesql's @stmt over 4000 characters)
-                p += 9;
-                l = BitConverter.ToInt32(b, p);
-                p += 4;
-                if (l < 0) return null;
-                p += l;
-                return Txt(t, b.AsSpan(p - l, l).ToArray());
+                return U.GetString(ms.ToArray());
         }
         throw new SqlErr("Unsupported parameter type 0x" + t.ToString("X2"));
     }
-
-    static string Txt(byte t, byte[] d) => t is 0xE7 or 0xEF or 0x63 ? U.GetString(d) : CodePagesEncodingProvider.Instance.GetEncoding(1250).GetString(d);
 
     // Runs on the catalog's SQLite file (one at a time), writes each statement's tokens, then the final DONE.
     static void Exec(BinaryWriter w, string cat, bool rpc, Action<Db> act)
@@ -311,15 +296,13 @@ static class Program
         bool all<T>() => v.All(x => x is T);
         bool num = v.All(x => x is long or double);
         var ps = Regex.Match(d, @"\(\s*\d+\s*,\s*(\d+)");
-        sc = (byte)(ps.Success ? int.Parse(ps.Groups[1].Value) : d.Contains("MONEY") ? 4 : 0);
-        K k = d.Contains("INT") ? (d.Contains("BIG") ? K.I8 : K.I4) : d.Contains("BIT") ? K.Bit : Regex.IsMatch(d, "DEC|NUM|MONEY") ? K.Dec
+        sc = (byte)(ps.Success ? int.Parse(ps.Groups[1].Value) : 0);
+        K k = d.Contains("INT") ? K.I4 : d.Contains("BIT") ? K.Bit : Regex.IsMatch(d, "DEC|NUM") ? K.Dec
             : Regex.IsMatch(d, "FLOA|REAL|DOUB") ? K.Flt : Regex.IsMatch(d, "DATE|TIME") ? K.Dt : Regex.IsMatch(d, "CHAR|TEXT|CLOB") ? K.Nv : K.None;
-        if (k == K.I4 && all<long>() && v.Any(x => (long)x is > int.MaxValue or < int.MinValue)) k = K.I8;
-        if (k is K.I4 or K.I8 or K.Bit && !all<long>() || k is K.Dec or K.Flt && !num || k == K.Dt && !v.All(x => Db.Date(x, out _))) k = K.None;
+        if (k is K.I4 or K.Bit && !all<long>() || k is K.Dec or K.Flt && !num || k == K.Dt && !v.All(x => Db.Date(x, out _))) k = K.None;
         if (k == K.None)
-            k = v.Count == 0 || all<long>() ? (v.Any(x => (long)x is > int.MaxValue or < int.MinValue) ? K.I8 : K.I4) : num ? K.Flt
+            k = v.Count == 0 || all<long>() ? K.I4 : num ? K.Flt
                 : v.All(x => x is string s && Regex.IsMatch(s, @"^\d{4}-\d\d-\d\d( \d\d:\d\d(:\d\d(\.\d+)?)?)?$") && Db.Date(s, out _)) ? K.Dt : K.Nv;
-        if (k == K.Nv && v.Any(x => Str(x).Length > 4000)) k = K.Max;
         return k;
     }
 
@@ -341,9 +324,8 @@ static class Program
                 w.Write((ushort)0x09); // nullable, updatable
                 w.Write(k[i] switch
                 {
-                    K.I4 => new byte[] { 0x26, 4 }, K.I8 => new byte[] { 0x26, 8 }, K.Bit => new byte[] { 0x68, 1 }, K.Flt => new byte[] { 0x6D, 8 },
-                    K.Dec => new byte[] { 0x6A, 17, 38, sc[i] }, K.Dt => new byte[] { 0x6F, 8 },
-                    K.Max => new byte[] { 0xE7, 0xFF, 0xFF }.Concat(Coll).ToArray(), _ => new byte[] { 0xE7, 0x40, 0x1F }.Concat(Coll).ToArray()
+                    K.I4 => new byte[] { 0x26, 4 }, K.Bit => new byte[] { 0x68, 1 }, K.Flt => new byte[] { 0x6D, 8 },
+                    K.Dec => new byte[] { 0x6A, 17, 38, sc[i] }, K.Dt => new byte[] { 0x6F, 8 }, _ => new byte[] { 0xE7, 0x40, 0x1F }.Concat(Coll).ToArray()
                 });
                 w.Write(BV(r.N[i]));
             }
@@ -360,15 +342,13 @@ static class Program
     {
         if (v == null)
         {
-            if (k == K.Max) w.Write(ulong.MaxValue);
-            else if (k == K.Nv) w.Write((ushort)0xFFFF);
+            if (k == K.Nv) w.Write((ushort)0xFFFF);
             else w.Write((byte)0);
             return;
         }
         switch (k)
         {
             case K.I4: w.Write((byte)4); w.Write((int)(long)v); break;
-            case K.I8: w.Write((byte)8); w.Write((long)v); break;
             case K.Bit: w.Write((byte)1); w.Write((byte)((long)v != 0 ? 1 : 0)); break;
             case K.Flt: w.Write((byte)8); w.Write(Convert.ToDouble(v)); break;
             case K.Dec:
@@ -392,12 +372,6 @@ static class Program
                 var b = U.GetBytes(Str(v));
                 w.Write((ushort)b.Length);
                 w.Write(b);
-                break;
-            default:
-                var c = U.GetBytes(Str(v));
-                w.Write((ulong)c.Length);
-                if (c.Length > 0) { w.Write(c.Length); w.Write(c); }
-                w.Write(0);
                 break;
         }
     }
