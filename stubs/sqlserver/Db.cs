@@ -128,7 +128,6 @@ class Db : IDisposable
     }
 
     string Unmask(string s) => Regex.Replace(s, "\u0001(\\d+)\u0001", m => S[int.Parse(m.Groups[1].Value)]);
-    static string Lit(string s) => "'" + s.Replace("'", "''") + "'";
     static string Word(string s) => Regex.Match(s, @"^\s*([\w@]*)").Groups[1].Value.ToUpperInvariant();
     static string Name(string q) => Regex.Replace(q, @"^.*\.\s*", "").Trim('[', ']', ' ');
 
@@ -299,6 +298,16 @@ class Db : IDisposable
         }
     }
 
+    // Query with its own values bound as @a0, @a1 …; the batch's variables in V are left as they are.
+    Res Query(string sql, params object[] a)
+    {
+        var save = V;
+        V = new(StringComparer.OrdinalIgnoreCase);
+        for (int i = 0; i < a.Length; i++) V["@a" + i] = a[i];
+        try { return Query(sql); }
+        finally { V = save; }
+    }
+
     // Procedures: CREATE PROCEDURE stores name, parameters (@a or @a=default) and body in __procedures.
     void Procs() => Query("CREATE TABLE IF NOT EXISTS __procedures (name TEXT PRIMARY KEY COLLATE NOCASE, params TEXT, body TEXT)");
 
@@ -315,7 +324,7 @@ class Db : IDisposable
             ps.Add(y.Groups[1].Value + (y.Groups[2].Success ? "=" + Unmask(y.Groups[2].Value) : ""));
         }
         Procs();
-        Query("INSERT OR REPLACE INTO __procedures VALUES (" + Lit(Name(x.Groups[1].Value)) + ", " + Lit(string.Join("\n", ps)) + ", " + Lit(Unmask(x.Groups[3].Value)) + ")");
+        Query("INSERT OR REPLACE INTO __procedures VALUES (@a0, @a1, @a2)", Name(x.Groups[1].Value), string.Join("\n", ps), Unmask(x.Groups[3].Value));
     }
 
     // exec [schema].name a, b | @p = a ; runs the stored body with its parameters bound.
@@ -324,7 +333,7 @@ class Db : IDisposable
         var x = Regex.Match(st, @"^\s*EXEC(?:UTE)?\s+" + QNm + @"(.*)$", IS);
         var name = Name(x.Groups[1].Value);
         Res pr = null;
-        if (Query("SELECT 1 FROM sqlite_master WHERE name = '__procedures'").R.Count == 0 || (pr = Query("SELECT params, body FROM __procedures WHERE name = " + Lit(name))).R.Count == 0)
+        if (Query("SELECT 1 FROM sqlite_master WHERE name = '__procedures'").R.Count == 0 || (pr = Query("SELECT params, body FROM __procedures WHERE name = @a0", name)).R.Count == 0)
             throw new SqlErr("Could not find stored procedure '" + name + "'.");
         var ps = ((string)pr.R[0][0]).Split('\n', StringSplitOptions.RemoveEmptyEntries);
         var nv = new Dictionary<string, object>(StringComparer.OrdinalIgnoreCase);
