@@ -96,6 +96,11 @@ namespace optimaEdi.Tests
             Assert.Equal(-10, w.Id);
             Assert.Equal("duplikat", w.Numer);
             Assert.Equal(new[] { 1, 2, 2 }, new[] { I(E("select count(*) from CDN.VatNag")), I(E("select count(*) from CDN.VatTab")), I(E("select count(*) from CDN.Kontrahenci")) });
+
+            // A record without a tax number is saved without a contractor.
+            Z("insert into ImpNaglowki (VaN_Dokument, VaN_Rejestr, VaN_DataWys, VaN_DataZap, VaN_DataOpe) values ('PAR/1', 'SPRZEDAZ', @p0, @p0, @p0)", D("2024-02-11"));
+            Uruchom("schemat", "VAT");
+            Assert.Equal("SPRZEDAZ|0", W("select VaN_Rejestr, ISNULL(VaN_PodID, 0) from CDN.VatNag where VaN_Dokument = 'PAR/1'"));
         }
 
         [Fact]
@@ -197,9 +202,10 @@ namespace optimaEdi.Tests
         public void J9_DelegacjaKierowcyZWyplataZaliczkiTylkoDodatniej()
         {
             Baza.Nowa();
-            Schemat("DEL", dsSchematyImportu.RodzajSchematu.Delegacje);
+            var s = Schemat("DEL", dsSchematyImportu.RodzajSchematu.Delegacje);
             int jan = Pracownik("JKOWAL"), anna = Pracownik("ANOWAK");
-            Z("insert into ImpDelegacje (Kierowca, Poczatek, Koniec, Zaliczki, Diety, Noclegi) values ('JKOWAL', @p0, @p1, 200, 135, 300), ('ANOWAK', @p2, @p2, 0, 45, 0)",
+            // A driver who is not an employee is left out.
+            Z("insert into ImpDelegacje (Kierowca, Poczatek, Koniec, Zaliczki, Diety, Noclegi) values ('JKOWAL', @p0, @p1, 200, 135, 300), ('NIEMA', @p2, @p2, 0, 1, 0), ('ANOWAK', @p2, @p2, 0, 45, 0)",
                 D("2024-04-01 08:00"), D("2024-04-03 18:00"), D("2024-04-05"));
             Uruchom("schemat", "DEL");
 
@@ -212,6 +218,11 @@ namespace optimaEdi.Tests
                 "join CDN.BnkRachunki on BRa_BRaID = BZp_BRaID"));
             Assert.Equal(jan, I(E("select DeL_PodmiotId from CDN.DelNag join CDN.DelElem on DlE_DeLId = DeL_DeLId join CDN.DelZaliczki on DlZ_DlEId = DlE_DlEId " +
                 "join CDN.BnkZapisy on BZp_BZpID = DlZ_BZpId")));
+            Assert.Equal(2, I(E("select count(*) from CDN.DelNag")));
+            // A saved trip gives its id.
+            var del = new dsDelegacjeOpt();
+            new SqlDataAdapter("select * from ImpDelegacje where Kierowca = 'ANOWAK'", Erp.remoteConn).Fill(del.Delegacje);
+            Assert.Equal(3, del.saveDelToErp(s, del.Delegacje[0]).Id);
         }
 
         [Fact]
@@ -258,13 +269,15 @@ namespace optimaEdi.Tests
 
             // The schema: the payslip of the month after the row's, by employee id and component type.
             Z("insert into ImpPracownicy (PracId, Kwota, Miesiac, Rok, ElementId) values (@p0, 500, 3, 2024, 5), (@p0, 0, 3, 2024, 5), (@p1, 10, 3, 2024, 6), (@p0, 10, 3, 2024, 9)", jan, anna);
+            // The employee given by code only: the payslip of that employee.
+            Z("insert into ImpPracownicy (PracKod, Kwota, Miesiac, Rok, ElementId) values ('JKOWAL', 600, 3, 2024, 6)");
             var schemat = new dsPracownicyOpt();
             List<string> okna = Baza.ZamykajOkna(() => schemat.importuj(Schemat("DODATKI", dsSchematyImportu.RodzajSchematu.Dodatki)));
             Assert.StartsWith("Wynik importu", Assert.Single(okna));
-            Assert.Equal(new[] { "OK", "Zerowa Kwota wypłaty", "Nie znaleziono Listy Płac na pracowiku", "Nie znaleziono elementu" },
+            Assert.Equal(new[] { "OK", "Zerowa Kwota wypłaty", "Nie znaleziono Listy Płac na pracowiku", "Nie znaleziono elementu", "OK" },
                 schemat.Pracownicy.Select(r => r.Info).ToArray());
             Assert.Equal(100m, schemat.Pracownicy[0].WartoscPoprzenia);
-            Assert.Equal("500|777|30", Wartosci());
+            Assert.Equal("500|600|30", Wartosci());
         }
     }
 }

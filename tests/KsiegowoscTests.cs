@@ -178,6 +178,26 @@ namespace optimaEdi.Tests
         }
 
         [Fact]
+        public void J13_BladWPaczceBezZapisuPoKazdym_PaczkaPonownieWNastepnymImporcie()
+        {
+            Nowa();
+            Schemat("DEK", 10, "", "1", "");
+            Dekret("A", "PK", "2024-01-10", "401-01:201:10");
+            Dekret("B", "NIEMA", "2024-01-11", "401-01:201:20");
+            Dekret("C", "PK", "2024-01-12", "401-01:201:30");
+            Uruchom("schemat|DEK");
+            // B, of an unknown journal, fails the packet: nothing is saved, and nothing is logged as imported.
+            Assert.Empty(W(Erp.conn, "select * from CDN.DekretyNag"));
+            Assert.Empty(W(Erp.conn, "select * from dbo.ImpElem"));
+
+            dsKsiegowosc.bledy.Clear();
+            Z("update CDN.DekNag set DeN_Dziennik = 'PK' where DeN_IdentKsieg = 'B'");
+            Uruchom("schemat|DEK");
+            Assert.Equal(new[] { "A|PK|1", "B|PK|1", "C|PK|1" }, W(Erp.conn, Dekrety));
+            Assert.Equal(3, W(Erp.conn, "select * from dbo.ImpElem").Count);
+        }
+
+        [Fact]
         public void J13_UsuwaniePoIdentyfikatorzeZostawiaZaksiegowane()
         {
             Nowa();

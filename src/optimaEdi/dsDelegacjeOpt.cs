@@ -49,6 +49,15 @@ namespace optimaEdi
 			// The driver code must match an existing employee; the trip is attached to that
 			// employee's ID.
 			CDNPrac.IPracownik Pracownik = (CDNPrac.IPracownik)Pracownicy["Pra_Kod = '" + EscapeFilter(dlgRow.Kierowca) + "'"];
+			if (Pracownik == null)
+			{
+				Log.LogAdd("Nie znaleziono pracownika " + dlgRow.Kierowca);
+				// The trip begun above goes with its session.
+				Sesja.Dispose();
+				Sesja = null;
+				Delegacje = null;
+				return null;
+			}
 
 			OptimaDel.PodmiotId = Pracownik.ID;
 			OptimaDel.PodmiotTyp = 3;
@@ -103,18 +112,24 @@ namespace optimaEdi
 			// would total stale values.
 			OptimaDel.AktualizujDelegacje();
 
+			dsSchematyImportu.ImportResoult ImportResoult = null;
 			try
 			{
 				Sesja.Save();
+				ImportResoult = new dsSchematyImportu.ImportResoult(OptimaDel.ID, "", 0);
 			}
 			catch (Exception Ex)
 			{
 				Log.LogAdd("Wystapił błąd podczas zapisu kontrahenta :" + Ex.Message);
+				// The unsaved trip goes with its session, so the next trip is saved in a new one.
+				Sesja.Dispose();
+				Sesja = null;
+				Delegacje = null;
 				GC.Collect();
 				GC.WaitForPendingFinalizers();
 			}
-			// Always returns null, including after a successful save.
-			return null;
+			// Null when the save failed, so callers can tell a failed save apart.
+			return ImportResoult;
 		}
 
 	}

@@ -62,7 +62,8 @@ namespace optimaEdi
                     // Duplicates are matched on contractor ID plus the trimmed document number. If
                     // the connection cannot be opened or the query throws, the check is skipped
                     // and the import goes on.
-                    string sql = " select count(*) from CDN.VatNag where VaN_PodID = " + newKontrahent.ID.ToString() + " and VaN_Dokument = @Dokument";
+                    // A record without a tax number has no contractor, its id taken as 0.
+                    string sql = " select count(*) from CDN.VatNag where VaN_PodID = " + (newKontrahent == null ? 0 : newKontrahent.ID).ToString() + " and VaN_Dokument = @Dokument";
                     System.Console.WriteLine("Szukam Duplikatów.1: " + sql);
 
                     System.Data.SqlClient.SqlCommand command =
@@ -106,7 +107,7 @@ namespace optimaEdi
 
 
 
-                System.Console.WriteLine("Rejestr ustawiony: " + newKh.Rejestr + " kontrahent: " + newKontrahent.Nazwa1);
+                System.Console.WriteLine("Rejestr ustawiony: " + newKh.Rejestr + " kontrahent: " + newKontrahent?.Nazwa1);
 
                 DateTime deklDate = DateTime.MinValue;
                 if (row.VaN_DeklRokMies != 0)
@@ -262,7 +263,7 @@ namespace optimaEdi
             {
                 Log.LogAdd("Wystąpił błąd podczas dodawania rejestru " + exp);
 
-                Sesja.Dispose();
+                Sesja?.Dispose();
                 Sesja = null;
                 GC.Collect();
                 GC.WaitForPendingFinalizers();
@@ -454,14 +455,14 @@ namespace optimaEdi
 
                             newKontrahent1.FormaPlatnosci = wybranaFormaPlatnosci;
 
-                            // A failed save of the new contractor is swallowed. The unsaved object
-                            // is still returned, and its ID is what the duplicate query then uses.
+                            // A failed save of the new contractor fails the record, so no record is
+                            // booked to an unsaved contractor.
                             try
                             {
                                 Sesja.Save();
                             }
                             catch (Exception)
-                            { }
+                            { throw; }
                         }
                     }
 
@@ -670,7 +671,7 @@ namespace optimaEdi
             {
                 Log.LogAdd("Wystąpił błąd podczas dodawania rejestru " + exp);
 
-                Sesja.Dispose();
+                Sesja?.Dispose();
                 Sesja = null;
                 GC.Collect();
                 GC.WaitForPendingFinalizers();

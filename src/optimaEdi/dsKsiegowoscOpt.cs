@@ -121,7 +121,7 @@ namespace optimaEdi
             {
                 // If no account has exactly this number, the lookup throws, Nadrzedne stays 0, and
                 // the list starts from the top-level accounts.
-                KontaRow konto = (KontaRow)Konta.Select("Numer='" + nrKonta + "'")[0];
+                KontaRow konto = (KontaRow)Konta.Select("Numer='" + nrKonta.Replace("'", "''") + "'")[0];
                 Nadrzedne = konto.Nadrzedne;
             }
             catch
@@ -150,7 +150,7 @@ namespace optimaEdi
             }
             catch (Exception ex)
             {
-
+                DokumentLibraryCore.Log.LogAdd("Błąd procedury " + query + ": " + ex.Message, 0, "", 0);
             }
         }
         public void dodajKregiKosztow4ki(string nrKonta, int OkresObrach)
@@ -176,7 +176,7 @@ namespace optimaEdi
             }
             catch (Exception ex)
             {
-
+                DokumentLibraryCore.Log.LogAdd("Błąd procedury " + query + ": " + ex.Message, 0, "", 0);
             }
         }
 
@@ -206,7 +206,7 @@ namespace optimaEdi
             }
             catch (Exception ex)
             {
-
+                DokumentLibraryCore.Log.LogAdd("Błąd procedury " + query + ": " + ex.Message, 0, "", 0);
             }
         }
         /// <summary>
@@ -238,7 +238,8 @@ namespace optimaEdi
 
         /// <summary>
         /// Creates one category and saves it at once. Save errors are swallowed, so a duplicate or
-        /// invalid code leaves no category.
+        /// invalid code leaves no category; its session goes with it, so the next category is saved
+        /// in a new one.
         /// </summary>
         public void dodajKategorie(string kodOgolny, string Kod, string Nazwa, string Konto, int Typ)
         {
@@ -290,7 +291,8 @@ namespace optimaEdi
             }
             catch (Exception ex)
             {
-
+                Sesja.Dispose();
+                Sesja = null;
             }
 
 
@@ -599,6 +601,14 @@ namespace optimaEdi
 
 
                             id = saveOneDekToOptima(Dekret_row, Sesja, impSesja, sesjaPoKazdymZapisije, rozliczaj);
+                            if (id == 0 && sesjaPoKazdymZapisije == false)
+                            {
+                                // The failed header took the packet's unsaved headers with its
+                                // session: their log entries are withdrawn, so the next import
+                                // takes them again.
+                                DokumentLibraryCore.Erp.Polecenie(DokumentLibraryCore.Erp.conn, "delete dbo.ImpElem where ImE_ImpId = @p0 and ImE_Id > @p1 and ImE_Stan = @p2",
+                                    impSesja, idiJ, (int)dsKsiegowosc.StanImportu.ZAIMPORTOWANY);
+                            }
                             if (ile > 0)
                             {
                                 if (id == 0)
@@ -707,6 +717,10 @@ namespace optimaEdi
             catch (Exception exc)
             {
                 DokumentLibraryCore.Log.LogAdd("Błąd podczas usuwania dokumentu id:" + Id.ToString(), 0, "", 0);
+                // The failed deletion goes with its session, and the caller keeps the log entry.
+                Sesja.Dispose();
+                Sesja = null;
+                throw;
             }
         }
 
@@ -913,14 +927,14 @@ namespace optimaEdi
             }
             catch (OutOfMemoryException oome)
             {
-
+                DokumentLibraryCore.Log.LogAdd("Brak pamięci podczas dodawania dekretu " + row.DeN_IdentKsieg, 0, "", 0);
             }
             catch (Exception exc)
             {
                 DokumentLibraryCore.Log.LogAdd(exc.Message + "Błąd podczas dodawania dekretu " + row.DeN_IdentKsieg + " do optima ", 0, "", 0);
-                // A new session is assigned only to this method's parameter. The class field Sesja
-                // is not replaced here.
-                Sesja = Program.ERP.Login.CreateSession();
+                // The failed header goes with its session: the new one replaces the class field too,
+                // so the retry and the headers after it go into the session that is saved.
+                this.Sesja = Sesja = Program.ERP.Login.CreateSession();
                 DokumentLibraryCore.Log.LogAdd("Otwieram nową sesje Optima", 0, "", 0);
                 // When a settled document was deleted, the user is warned and the header is
                 // retried once with settling off. rozliczaj false ensures there is no second

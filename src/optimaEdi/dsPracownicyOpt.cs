@@ -47,7 +47,7 @@ namespace optimaEdi
                 }
                 else if (r.PracId != 0)
                 {
-                    cPrac = (IPracownik)modPrac["Pra_Id = '" + r.PracId.ToString() + "'"];
+                    cPrac = (IPracownik)modPrac["PRA_PraId = '" + r.PracId.ToString() + "'"];
                 }
                 if (cPrac != null)
                 {
@@ -130,7 +130,7 @@ namespace optimaEdi
                 }
                 else if (r.PracId != 0)
                 {
-                    cPrac = (IPracownik)modPrac["Pra_Id = '" + r.PracId.ToString() + "'"];
+                    cPrac = (IPracownik)modPrac["PRA_PraId = '" + r.PracId.ToString() + "'"];
                 }
                 if (cPrac != null)
                 {
@@ -334,10 +334,10 @@ namespace optimaEdi
 
             try
             {
-                // The payslip filter uses PracId even when the employee was found by code, so a
-                // row with only a code and PracId 0 looks for WPL_PraId=0. A failed lookup is
-                // swallowed and leaves wypl null, which reports as no payroll list found.
-                wypl = (Wyplata)wplac["WPL_PraId=" + pr.PracId + " and WPL_Miesiac=" + pr.Miesiac + " and WPL_Rok=" + pr.Rok];
+                // The payslip is looked up for the employee found, also when found by code. A
+                // failed lookup is swallowed and leaves wypl null, which reports as no payroll list
+                // found.
+                wypl = (Wyplata)wplac["WPL_PraId=" + (cPrac != null ? cPrac.ID : pr.PracId) + " and WPL_Miesiac=" + pr.Miesiac + " and WPL_Rok=" + pr.Rok];
             }
             catch (Exception)
             {

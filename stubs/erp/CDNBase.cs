@@ -191,17 +191,8 @@ namespace CDNBase
                 object[] p = kolumny.Select(k => o.W[k]).ToArray();
                 if (o.Nowy)
                 {
-                    try
-                    {
-                        L.Wykonaj("insert into CDN." + o.Tabela + " (" + string.Join(", ", kolumny) + ") values (" +
-                            string.Join(", ", kolumny.Select((k, i) => "@p" + i)) + ")", p);
-                    }
-                    catch
-                    {
-                        // A refused object (a code that exists …) does not stay waiting for the next Save.
-                        obiekty.Remove(o);
-                        throw;
-                    }
+                    L.Wykonaj("insert into CDN." + o.Tabela + " (" + string.Join(", ", kolumny) + ") values (" +
+                        string.Join(", ", kolumny.Select((k, i) => "@p" + i)) + ")", p);
                     if (o.Int(o.Pk) == null) o.W[o.Pk] = L.Wartosc("select max(" + o.Pk + ") from CDN." + o.Tabela);
                     o.Nowy = false;
                     mapa[o.Tabela + ":" + o.W[o.Pk]] = o;

@@ -29,10 +29,9 @@ namespace CDNPrac
         DateTime Do { get; }
     }
 
-    /// <summary>Read through the view PracownicyV, which gives the id also as Pra_Id.</summary>
     internal class PracownikObj : Obiekt, IPracownik
     {
-        internal PracownikObj() : base("PracownicyV", "PRA_PraId")
+        internal PracownikObj() : base("Pracownicy", "PRA_PraId")
         {
         }
 

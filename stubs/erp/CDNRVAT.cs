@@ -60,6 +60,7 @@ namespace CDNRVAT
 
     public interface IDelegacja
     {
+        int ID { get; }
         int PodmiotId { get; set; }
         int PodmiotTyp { get; set; }
         DateTime DataDok { get; set; }

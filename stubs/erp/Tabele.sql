@@ -96,9 +96,6 @@ GO
 CREATE TABLE CDN.Pracownicy (PRA_PraId INT IDENTITY(1,1) PRIMARY KEY, Pra_Kod NVARCHAR(20), Pra_Nazwisko NVARCHAR(50),
     Pra_Imie NVARCHAR(50))
 GO
--- The employees as the API reads them: the id also as Pra_Id, which one of the program's filters names.
-CREATE VIEW CDN.PracownicyV AS select *, PRA_PraId as Pra_Id from CDN.Pracownicy
-GO
 CREATE TABLE CDN.PracUmowy (PUm_PUmId INT IDENTITY(1,1) PRIMARY KEY, PUm_PraId INT, PUm_NumerPelny NVARCHAR(50),
     PUm_DataOd DATETIME, PUm_DataDo DATETIME DEFAULT '2999-12-31', PUm_Brutto DECIMAL(15,2))
 GO
