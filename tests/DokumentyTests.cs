@@ -90,8 +90,11 @@ namespace optimaEdi.Tests
             Linia(dok, "EAN, Name, InvoiceQuantity, NetAmount, NetAmountCurr, TaxRate", "5900000000011", "Mleko", 10, 43m, 10m, 23m);
             Linia(dok, "EAN, Code, Name, UnitOfMeasure, InvoiceQuantity, InvoiceUnitNetPrice, NetAmount, NetAmountCurr, TaxRate",
                 "5900000000028", "SER-01", "Ser", "kg", 2.5m, 12.5m, 134.38m, 31.25m, 8m);
+            E("insert into CDN.TwrGrupy (TwG_Kod) values ('INNE'), ('NABIAL')");
 
-            Importuj(s);
+            Properties.Settings.Default["GrupaDomyslnaTwrImport"] = "NABIAL";
+            try { Importuj(s); }
+            finally { Properties.Settings.Default["GrupaDomyslnaTwrImport"] = ""; }
 
             // Contractor by its tax number: country prefix split off, street / house / flat from "Polna 12/4".
             int knt = I("select Knt_KntId from CDN.Kontrahenci where Knt_NIP = '5261234567'");
@@ -100,6 +103,8 @@ namespace optimaEdi.Tests
             int ser = I("select Twr_TwrId from CDN.Towary where Twr_Kod = 'SER-01'");
             Assert.Equal(new[] { "5900000000028|kg|8.00|12.50" }, W("select Twr_EAN, Twr_JM, Twr_Stawka, TwC_WartoscNetto from CDN.Towary " +
                 "join CDN.TwrCeny on TwC_TwrId = Twr_TwrId and TwC_Nazwa like '%ZAKUP%' where Twr_TwrId = @p0", ser));
+            // The new item is in the default item group.
+            Assert.Equal(new[] { "2" }, W("select TwG_GIDNumer from CDN.TwrGrupyTwr where TwG_TwrId = @p0", ser));
             int fs = Erp_(dok);
             Assert.Equal(new[] { "302000|0|" + knt + "|2|2024-05-10|2024-05-24|2|EUR|4.3000|FV/7" }, W("select TrN_Rodzaj, TrN_Bufor, TrN_PodId, TrN_FPlId, " +
                 "TrN_DataDok, TrN_Termin, TrN_MagZrdId, TrN_Waluta, TrN_KursL, TrN_NumerObcy from CDN.TraNag where TrN_TrNId = @p0", fs));

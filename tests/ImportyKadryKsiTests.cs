@@ -141,18 +141,31 @@ namespace optimaEdi.Tests
             Assert.Equal(55, I(E("select count(*) from CDN.TraElem")));
             Assert.Equal(55 * 56 / 2, I(E("select sum(TrE_Ilosc) from CDN.TraElem")));
             Assert.Equal(27, I(E("select count(*) from CDN.TraElem where TrE_TwrKod = 'T2'")));
+
+            // A line of an unknown item fails the document: no result, nothing saved.
+            Z("insert into ImpWmsDocuments (NumberString, RepositoryId) values ('WMS-2', 2)");
+            Z("insert into ImpWmsLines (DocumentId, ItemCode, Quantity) values (2, 'NIEMA', 1)");
+            var wms = new dsWmsDocumentsOptima();
+            new SqlDataAdapter("select * from ImpWmsDocuments where Id = 2", Erp.remoteConn).Fill(wms.WmsDocuments);
+            Assert.Null(wms.saveToERP(wms.WmsDocuments[0], dsSchematyImportu.getSchemat("WMS", Erp.conn)));
+            Assert.Equal(1, I(E("select count(*) from CDN.TraNag")));
         }
 
         [Fact]
         public void J7_ParametrAIDajeNaglowekArkuszaInwentaryzacji()
         {
             Baza.Nowa();
-            Schemat("INW", dsSchematyImportu.RodzajSchematu.Wms, "AI");
+            var s = Schemat("INW", dsSchematyImportu.RodzajSchematu.Wms, "AI");
             Z("insert into ImpWmsDocuments (ErpId, NumberString, RepositoryId) values (7, 'INW-1', 1)");
             Uruchom("schemat", "INW");
 
             Assert.Equal("7|INW-1", W("select PIN_TrNId, PIN_Opis from CDN.PodArkuszInwenNag"));
             Assert.Equal(0, I(E("select count(*) from CDN.TraNag")));
+            // The result describes the sheet header saved.
+            var wms = new dsWmsDocumentsOptima();
+            new SqlDataAdapter("select * from ImpWmsDocuments", Erp.remoteConn).Fill(wms.WmsDocuments);
+            dsSchematyImportu.ImportResoult w = wms.saveToERP(wms.WmsDocuments[0], s);
+            Assert.Equal("2|INW-1", w.Id + "|" + w.Numer);
         }
 
         [Fact]
@@ -192,7 +205,8 @@ namespace optimaEdi.Tests
             Uruchom("schemat", "KNT");
 
             string Nazwa(int k) => W("select Knt_Nazwa1 from CDN.Kontrahenci where Knt_KntId = @p0", k);
-            Assert.Equal(new[] { "po id", "b", "po NIP", "po kodzie" }, id.Select(Nazwa).ToArray());
+            // C, found by its tax number, would take B's code: refused; the contractors after it are saved all the same.
+            Assert.Equal(new[] { "po id", "b", "c", "po kodzie" }, id.Select(Nazwa).ToArray());
             Assert.Equal("nowy", W("select Knt_Nazwa1 from CDN.Kontrahenci where Knt_Kod = 'E'"));
             // An unknown payment form leaves the contractor's own.
             Assert.Equal(1, I(E("select Knt_FPlId from CDN.Kontrahenci where Knt_KntId = @p0", id[3])));

@@ -146,7 +146,7 @@ namespace optimaEdi
         /// <summary>
         /// Repoints every recipe line of component TwrId to TwrId2, but only in recipes whose
         /// finished product is ProductId; the EXISTS ties each line to its recipe header. Returns
-        /// the rows affected, or 0 if the command throws.
+        /// the rows affected, or 0 after showing the error if the command throws.
         /// </summary>
         public int ZamienTowary(int ProductId, int TwrId, int TwrId2)
         {
@@ -162,9 +162,9 @@ namespace optimaEdi
             {
                 ires = cmd.ExecuteNonQuery();
             }
-            catch (Exception)
+            catch (Exception ex)
             {
-
+                MessageBox.Show("Błąd dla produktu " + ProductId + ": " + ex.Message);
             }
 
             return ires;
@@ -172,7 +172,7 @@ namespace optimaEdi
 
         /// <summary>
         /// Deletes component TwrId lines only from recipes whose finished product is ProductId.
-        /// Returns the rows deleted, or 0 if the command throws.
+        /// Returns the rows deleted, or 0 after showing the error if the command throws.
         /// </summary>
         public int UsunTowary(int ProductId, int TwrId)
         {
@@ -187,9 +187,9 @@ namespace optimaEdi
             {
                 ires = cmd.ExecuteNonQuery();
             }
-            catch (Exception)
+            catch (Exception ex)
             {
-
+                MessageBox.Show("Błąd dla produktu " + ProductId + ": " + ex.Message);
             }
 
             return ires;

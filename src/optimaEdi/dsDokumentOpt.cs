@@ -578,6 +578,7 @@ namespace optimaEdi
                         }
                         catch (Exception e)
                         {
+                            Log.LogAdd("Pomijam niepoprawny identyfikator operatora CRM: " + Aopiekun);
                         }
                         k++;
                     }
@@ -602,7 +603,7 @@ namespace optimaEdi
                 }
    
             
-                // If saving fails the returned result keeps its default Id and Numer.
+                // If saving fails the error is logged and the returned result keeps its default Id and Numer.
                 try
                 {
                     unSesja.Save();
@@ -612,6 +613,7 @@ namespace optimaEdi
 
                 catch (Exception e)
                 {
+                    Log.LogAdd("Błąd podczas zapisu zadania CRM " + e);
                 }
             
             return docResoult;
@@ -996,10 +998,11 @@ namespace optimaEdi
                                 else
                                 {
                                     //netto
+                                    elementDok.WartoscNetto = elementRow.NetAmount;
                                     if (!dodacWaluty)
                                         elementDok.WartoscNettoWal = elementRow.NetAmount;
                                     else
-                                        elementDok.WartoscNetto = elementRow.NetAmountCurr;
+                                        elementDok.WartoscNettoWal = elementRow.NetAmountCurr;
                                 }
                                 // The line is recalculated from the same amount, in currency when
                                 // the document is in a foreign currency.
@@ -1437,6 +1440,8 @@ namespace optimaEdi
                     if (dzielnik == -1) dzielnik = SellerStreetAndNumber.Length;
 
                     Int32 qq2 = SellerStreetAndNumber.IndexOfAny("0123456789".ToCharArray(), 0);
+                    // Without a digit the whole text up to the flat is the street.
+                    if (qq2 == -1) qq2 = dzielnik;
                     Adres.NrLokalu = SellerStreetAndNumber.Substring(dzielnik).Trim();
                     Adres.NrDomu = SellerStreetAndNumber.Substring(qq2, SellerStreetAndNumber.Length - qq2 - Adres.NrLokalu.Length).Trim();
                     Adres.Ulica = SellerStreetAndNumber.Substring(0, qq2).Trim();
@@ -1629,7 +1634,7 @@ namespace optimaEdi
                     {
                         twr.TwGGIDNumer = grupa.GIDNumer;
                         CDNTwrb1.ITwrGrupa mf = (CDNTwrb1.ITwrGrupa)twr.Grupy.AddNew(null);
-                        mf = grupa;
+                        mf.GIDNumer = grupa.GIDNumer;
                         
 
                     }

@@ -161,6 +161,10 @@ namespace optimaEdi
 			catch (Exception Ex)
 			{
 				Log.LogAdd("Wystapił błąd podczas zapisu kontrahenta :" + Ex.Message);
+				// The unsaved partner goes with its session, so the next partner is saved in a new one.
+				Sesja.Dispose();
+				Sesja = null;
+				Kontrahenci = null;
 				GC.Collect();
 				GC.WaitForPendingFinalizers();
 			}

@@ -27,12 +27,13 @@ namespace optimaEdi
                 try
                 {
                     CDNHlmn.IDokumentHaMag FsObj = this.DokumentObj;
+                    CDNHlmn.IPodArkuszInwNag nag = null;
 
 
                     if (schemat.Isc_Parm1 == "AI")
                     {
                         CDNBase.IAdoCollection aResults = (CDNBase.IAdoCollection)tmpSqsja.CreateObject("CDN.PodArkuszInwenNag", null);
-                        CDNHlmn.IPodArkuszInwNag nag = (CDNHlmn.IPodArkuszInwNag)aResults.AddNew(null);
+                        nag = (CDNHlmn.IPodArkuszInwNag)aResults.AddNew(null);
                         nag.TrNId = row.ErpId;
                         nag.Opis = row.NumberString;
                     }
@@ -87,21 +88,29 @@ namespace optimaEdi
 
                     tmpSqsja.Save();
 
-                    // On the "AI" path FsObj stays the injected DokumentObj (or null), so these
-                    // values come from that object, not from the inventory header just saved.
-                    RetVal.Id = FsObj.ID;
-                    RetVal.Numer = FsObj.NumerPelny;
-                    RetVal.Type = FsObj.TypDokumentu;
+                    // On the "AI" path the result describes the inventory header just saved.
+                    if (nag != null)
+                    {
+                        RetVal.Id = nag.ID;
+                        RetVal.Numer = nag.Opis;
+                    }
+                    else
+                    {
+                        RetVal.Id = FsObj.ID;
+                        RetVal.Numer = FsObj.NumerPelny;
+                        RetVal.Type = FsObj.TypDokumentu;
+                    }
 
                 }
                 catch (Exception ex)
                 {
                     //recreate session
                     Log.LogAdd("Błąd podczas tworzenia dokumentu. Tworzę nową sesje " + ex);
-                    tmpSqsja = null;
-                    // On any failure the local session is replaced, but the new one is not kept,
-                    // and RetVal is returned with its fields unset.
-                    tmpSqsja = Program.ERP.Login.CreateSession();
+                    tmpSqsja.Dispose();
+                    // On any failure the failed session is released, an injected one is replaced,
+                    // and null tells the caller that nothing was saved.
+                    if (sprawdz) SesjaObj = Program.ERP.Login.CreateSession();
+                    RetVal = null;
 
                 }
 

@@ -82,6 +82,7 @@ namespace CDNHlmn
 
     public interface IPodArkuszInwNag
     {
+        int ID { get; }
         int TrNId { get; set; }
         string Opis { get; set; }
     }
@@ -230,7 +231,7 @@ namespace CDNHlmn
         public int TowarID => G<int>("TrE_TwrId");
         public int Lp => G<int>("TrE_Lp");
 
-        /// <summary>The item is found by its code; the line takes its VAT rate.</summary>
+        /// <summary>The item is found by its code (an unknown code is refused); the line takes its VAT rate.</summary>
         public string TowarKod
         {
             get => G<string>("TrE_TwrKod");
@@ -238,7 +239,7 @@ namespace CDNHlmn
             {
                 S("TrE_TwrKod", value);
                 var t = Sesja.L.Wiersze("select Twr_TwrId, Twr_Stawka from CDN.Towary where Twr_Kod = @p0", value).FirstOrDefault();
-                if (t == null) return;
+                if (t == null) throw new Exception("Nie znaleziono towaru: " + value);
                 S("TrE_TwrId", t["Twr_TwrId"]);
                 if (G<string>("TrE_Stawka") == "") S("TrE_Stawka", t["Twr_Stawka"]);
             }

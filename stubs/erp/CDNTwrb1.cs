@@ -63,7 +63,7 @@ namespace CDNTwrb1
         public double IloscZam { get => G<double>("Twr_IloscZam"); set => S("Twr_IloscZam", value); }
         public int TwGGIDNumer { get => G<int>("Twr_TwGGIDNumer"); set => S("Twr_TwGGIDNumer", value); }
         public ICollection Ceny => D("TwC_TwrId", () => new CenaObj());
-        public ICollection Grupy => D("TwG_TwrId", () => new TwrGrupaObj(null));
+        public ICollection Grupy => D("TwG_TwrId", () => new TwrGrupaObj("TwrGrupyTwr"));
 
         /// <summary>The first EAN becomes the item's own; each one is also a row of TwrEan.</summary>
         public void UstawEAN(string _EAN)
@@ -92,7 +92,7 @@ namespace CDNTwrb1
         public decimal WartoscBrutto { get => G<decimal>("TwC_WartoscBrutto"); set => S("TwC_WartoscBrutto", value); }
     }
 
-    /// <summary>An item group; in an item's Grupy (no table) it is kept in memory only.</summary>
+    /// <summary>An item group; in an item's Grupy, a row of TwrGrupyTwr.</summary>
     internal class TwrGrupaObj : Obiekt, ITwrGrupa
     {
         internal TwrGrupaObj(string tabela) : base(tabela, "TwG_GIDNumer")

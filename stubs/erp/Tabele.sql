@@ -3,7 +3,7 @@
 -- Laid into the ERP database and into the source database (another database of the same ERP).
 CREATE TABLE CDN.Operatorzy (Ope_OpeId INT IDENTITY(1,1) PRIMARY KEY, Ope_Kod NVARCHAR(20), Ope_Nazwa NVARCHAR(50))
 GO
-CREATE TABLE CDN.Kontrahenci (Knt_KntId INT IDENTITY(1,1) PRIMARY KEY, Knt_Kod NVARCHAR(50), Knt_Nazwa1 NVARCHAR(100),
+CREATE TABLE CDN.Kontrahenci (Knt_KntId INT IDENTITY(1,1) PRIMARY KEY, Knt_Kod NVARCHAR(50) UNIQUE, Knt_Nazwa1 NVARCHAR(100),
     Knt_Nazwa2 NVARCHAR(100), Knt_Nazwa3 NVARCHAR(100), Knt_GLN NVARCHAR(20), Knt_NipKraj NVARCHAR(3), Knt_NIP NVARCHAR(20),
     Knt_NipE NVARCHAR(20), Knt_Nieaktywny INT DEFAULT 0, Knt_RachunekNr NVARCHAR(50), Knt_Telefon1 NVARCHAR(30),
     Knt_Telefon2 NVARCHAR(30), Knt_Email NVARCHAR(100), Knt_Export INT DEFAULT 0, Knt_Finalny INT DEFAULT 0, Knt_Termin INT,
@@ -24,6 +24,9 @@ CREATE TABLE CDN.TwrCeny (TwC_TwCId INT IDENTITY(1,1) PRIMARY KEY, TwC_TwrId INT
     TwC_WartoscNetto DECIMAL(15,2), TwC_WartoscBrutto DECIMAL(15,2))
 GO
 CREATE TABLE CDN.TwrGrupy (TwG_GIDNumer INT IDENTITY(1,1) PRIMARY KEY, TwG_Kod NVARCHAR(50), TwG_Nazwa NVARCHAR(100))
+GO
+-- The groups of each item (ITowar.Grupy).
+CREATE TABLE CDN.TwrGrupyTwr (TwG_TwrId INT, TwG_GIDNumer INT, TwG_Kod NVARCHAR(50), TwG_Nazwa NVARCHAR(100))
 GO
 CREATE TABLE CDN.Magazyny (Mag_MagId INT IDENTITY(1,1) PRIMARY KEY, Mag_Symbol NVARCHAR(20), Mag_Nazwa NVARCHAR(50))
 GO
