@@ -9,7 +9,7 @@ using Xunit;
 
 namespace optimaEdi.Tests
 {
-    /// <summary>J2-J4: documents from the source database (Naglowek, Elements), order corrections, purchase plans.</summary>
+    /// <summary>Documents from the source database (Naglowek, Elements), order corrections, purchase plans.</summary>
     public class DokumentyTests
     {
         private static object E(string sql, params object[] p) => Baza.Sql(Erp.conn, sql, p);
@@ -78,7 +78,7 @@ namespace optimaEdi.Tests
             "where TrN_ZwrId = @p0 order by TrN_TrNId, TrE_Lp", fs);
 
         [Fact]
-        public void J2_FakturaNowegoKontrahentaZTowaremZnanymINowym()
+        public void FakturaNowegoKontrahentaZTowaremZnanymINowym()
         {
             Baza.Nowa();
             int mleko = Towar("MLEKO", "5900000000011");
@@ -114,7 +114,7 @@ namespace optimaEdi.Tests
         }
 
         [Fact]
-        public void J2_KorektaZmieniaTylkoWskazanePozycjeZOpisemIRelacja_DokumentyNieWracaja()
+        public void KorektaZmieniaTylkoWskazanePozycjeZOpisemIRelacja_DokumentyNieWracaja()
         {
             Baza.Nowa();
             int a = Towar("A"), b = Towar("B");
@@ -138,7 +138,7 @@ namespace optimaEdi.Tests
         }
 
         [Fact]
-        public void J2_ZadanieCrmDlaOpiekunaIUczestnikaZeWszystkimiDokumentami()
+        public void ZadanieCrmDlaOpiekunaIUczestnikaZeWszystkimiDokumentami()
         {
             Baza.Nowa();
             int a = Towar("A");
@@ -173,7 +173,7 @@ namespace optimaEdi.Tests
         }
 
         [Fact]
-        public void J3_KorektyFakturOdNajnowszej_DrugiPrzebiegNicNieDodaje()
+        public void KorektyFakturOdNajnowszej_DrugiPrzebiegNicNieDodaje()
         {
             var (k, a, b, c) = KorektaZamowienia();
             int nowa = Faktura(k, 1, a, 3, c, 1), starsza = Faktura(k, 10, a, 4, b, 2);
@@ -190,7 +190,7 @@ namespace optimaEdi.Tests
         }
 
         [Fact]
-        public void J3_KorektyTylkoFakturZDniWstecz()
+        public void KorektyTylkoFakturZDniWstecz()
         {
             var (k, a, b, c) = KorektaZamowienia();
             int nowa = Faktura(k, 1, a, 3), starsza = Faktura(k, 10, a, 4, b, 2);
@@ -208,7 +208,7 @@ namespace optimaEdi.Tests
         }
 
         [Fact]
-        public void J3_FakturaDajeTylkoNieskorygowane_LinkUsunietejKorektyZnika()
+        public void FakturaDajeTylkoNieskorygowane_LinkUsunietejKorektyZnika()
         {
             var (k, a, b, c) = KorektaZamowienia(2, 0);
             int fs = Faktura(k, 1, a, 3);
@@ -229,7 +229,7 @@ namespace optimaEdi.Tests
         }
 
         [Fact]
-        public void J4_PlanyImportowaneIPreQueryNaBazieErp()
+        public void PlanyImportowaneIPreQueryNaBazieErp()
         {
             Baza.Nowa();
             int b = Towar("B");

@@ -10,7 +10,7 @@ using Xunit;
 namespace optimaEdi.Tests
 {
     /// <summary>
-    /// J5-J11: VAT records, cash, WMS, contractors, trips, contracts and payslips imported from the
+    /// VAT records, cash, WMS, contractors, trips, contracts and payslips imported from the
     /// source database (command schemat) or a file (umowy, dodatki) into the ERP database.
     /// </summary>
     public class ImportyKadryKsiTests
@@ -65,7 +65,7 @@ namespace optimaEdi.Tests
         }
 
         [Fact]
-        public void J5_RejestrVatZNowymKontrahentemIDuplikat()
+        public void RejestrVatZNowymKontrahentemIDuplikat()
         {
             Baza.Nowa();
             Schemat("VAT", dsSchematyImportu.RodzajSchematu.RejestrVat);
@@ -104,7 +104,7 @@ namespace optimaEdi.Tests
         }
 
         [Fact]
-        public void J6_KasaDoRaportuZDniaLubNowegoKpKwBezNieznanegoKontrahenta()
+        public void KasaDoRaportuZDniaLubNowegoKpKwBezNieznanegoKontrahenta()
         {
             Baza.Nowa();
             Schemat("KASA", dsSchematyImportu.RodzajSchematu.Kasa);
@@ -127,7 +127,7 @@ namespace optimaEdi.Tests
         }
 
         [Fact]
-        public void J7_DokumentWmsZLiniamiWMagazynie()
+        public void DokumentWmsZLiniamiWMagazynie()
         {
             Baza.Nowa();
             Schemat("WMS", dsSchematyImportu.RodzajSchematu.Wms);
@@ -152,7 +152,7 @@ namespace optimaEdi.Tests
         }
 
         [Fact]
-        public void J7_ParametrAIDajeNaglowekArkuszaInwentaryzacji()
+        public void ParametrAIDajeNaglowekArkuszaInwentaryzacji()
         {
             Baza.Nowa();
             var s = Schemat("INW", dsSchematyImportu.RodzajSchematu.Wms, "AI");
@@ -169,7 +169,7 @@ namespace optimaEdi.Tests
         }
 
         [Fact]
-        public void J8_KontrahenciDodaniIPonownieZaktualizowani()
+        public void KontrahenciDodaniIPonownieZaktualizowani()
         {
             Baza.Nowa();
             Schemat("KNT", dsSchematyImportu.RodzajSchematu.Kontrahenci);
@@ -194,7 +194,7 @@ namespace optimaEdi.Tests
         }
 
         [Fact]
-        public void J8_SzukanyPoIdPotemNipPotemKodzieInaczejDodany()
+        public void SzukanyPoIdPotemNipPotemKodzieInaczejDodany()
         {
             Baza.Nowa();
             Schemat("KNT", dsSchematyImportu.RodzajSchematu.Kontrahenci);
@@ -213,7 +213,7 @@ namespace optimaEdi.Tests
         }
 
         [Fact]
-        public void J9_DelegacjaKierowcyZWyplataZaliczkiTylkoDodatniej()
+        public void DelegacjaKierowcyZWyplataZaliczkiTylkoDodatniej()
         {
             Baza.Nowa();
             var s = Schemat("DEL", dsSchematyImportu.RodzajSchematu.Delegacje);
@@ -240,7 +240,7 @@ namespace optimaEdi.Tests
         }
 
         [Fact]
-        public void J10_UmowyZPlikuIZeSchematu()
+        public void UmowyZPlikuIZeSchematu()
         {
             Baza.Nowa();
             int jan = Pracownik("JKOWAL"), anna = Pracownik("ANOWAK"), ewa = Pracownik("EWA");
@@ -266,7 +266,7 @@ namespace optimaEdi.Tests
         }
 
         [Fact]
-        public void J11_DodatkiNaWyplacieListyPlac()
+        public void DodatkiNaWyplacieListyPlac()
         {
             Baza.Nowa();
             int jan = Pracownik("JKOWAL"), anna = Pracownik("ANOWAK");

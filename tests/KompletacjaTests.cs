@@ -7,7 +7,7 @@ using Xunit;
 
 namespace optimaEdi.Tests
 {
-    /// <summary>J1: recipe changes in ZmianyKompletacjiForm, items picked in WybierzTowarModal, on the ERP database.</summary>
+    /// <summary>Recipe changes in ZmianyKompletacjiForm, items picked in WybierzTowarModal, on the ERP database.</summary>
     public class KompletacjaTests
     {
         private static int Towar(string kod, int produkt)

@@ -11,7 +11,7 @@ using Xunit;
 
 namespace optimaEdi.Tests
 {
-    /// <summary>J12-J15: VAT records and journal entries from the source database, categories, class-4 procedures.</summary>
+    /// <summary>VAT records and journal entries from the source database, categories, class-4 procedures.</summary>
     public class KsiegowoscTests
     {
         private static object E(string sql, params object[] p) => Baza.Sql(Erp.conn, sql, p);
@@ -94,7 +94,7 @@ namespace optimaEdi.Tests
         private const string KwotyDod = "select VaK_Kwota, Kat_KodSzczegol from CDN.VatKwotyDod left join CDN.Kategorie on Kat_KatID = VaK_KatID";
 
         [Fact]
-        public void J12_RejestrVatWPorcjachZKontrahentemDatamiIKategoriami()
+        public void RejestrVatWPorcjachZKontrahentemDatamiIKategoriami()
         {
             Nowa();
             Schemat("VAT", 9, "1", "", "VaN_DataZap >= '2023-12-01'");
@@ -120,7 +120,7 @@ namespace optimaEdi.Tests
         }
 
         [Fact]
-        public void J12_KontrahentPoKodzieGdyNipNieznanyKwotaBezKategoriiKJednymZapisem()
+        public void KontrahentPoKodzieGdyNipNieznanyKwotaBezKategoriiKJednymZapisem()
         {
             Nowa();
             Schemat("VAT", 9, "", "1", "");
@@ -136,7 +136,7 @@ namespace optimaEdi.Tests
         private const string Dekrety = "select DeN_IdentKsieg, Dzi_Symbol, DeN_Bufor from CDN.DekretyNag join CDN.Dzienniki on Dzi_DziID = DeN_DziId order by DeN_DeNId";
 
         [Fact]
-        public void J13_DekretyDoBuforaPoOstatnimKsiegowaniu()
+        public void DekretyDoBuforaPoOstatnimKsiegowaniu()
         {
             Nowa();
             E("insert into dbo.MapDziennik (MaD_Rodzaj, MaD_Zrodlo, MaD_Erp) values (0, 'WB', 'BANK')");
@@ -157,7 +157,7 @@ namespace optimaEdi.Tests
         }
 
         [Fact]
-        public void J13_PonownyImportPodmieniaNiezmienioneIPytaOZmienione()
+        public void PonownyImportPodmieniaNiezmienioneIPytaOZmienione()
         {
             Nowa();
             Schemat("DEK", 10, "", "", "");
@@ -178,7 +178,7 @@ namespace optimaEdi.Tests
         }
 
         [Fact]
-        public void J13_BladWPaczceBezZapisuPoKazdym_PaczkaPonownieWNastepnymImporcie()
+        public void BladWPaczceBezZapisuPoKazdym_PaczkaPonownieWNastepnymImporcie()
         {
             Nowa();
             Schemat("DEK", 10, "", "1", "");
@@ -198,7 +198,7 @@ namespace optimaEdi.Tests
         }
 
         [Fact]
-        public void J13_UsuwaniePoIdentyfikatorzeZostawiaZaksiegowane()
+        public void UsuwaniePoIdentyfikatorzeZostawiaZaksiegowane()
         {
             Nowa();
             E("insert into CDN.DekretyNag (DeN_DziId, DeN_IdentKsieg, DeN_Bufor) values (1, 'BUFOR', 1), (1, 'POSTED', 0)");
@@ -215,7 +215,7 @@ namespace optimaEdi.Tests
             "where Kat_KodSzczegol like '4%' order by Kat_KatID";
 
         [Fact]
-        public void J14_KategorieZPlanuKont_PonownieTylkoNowe()
+        public void KategorieZPlanuKont_PonownieTylkoNowe()
         {
             Nowa();
             Uruchom("kategorie|401|1|1");
@@ -225,7 +225,7 @@ namespace optimaEdi.Tests
         }
 
         [Fact]
-        public void J14_NizejOdPoziomuKontaTyp2WSegmencieMa()
+        public void NizejOdPoziomuKontaTyp2WSegmencieMa()
         {
             Nowa();
             Uruchom("kategorie|401-02|1|2|nizej");
@@ -233,7 +233,7 @@ namespace optimaEdi.Tests
         }
 
         [Fact]
-        public void J15_SchematyKregiIGrupyCzworekDlaKontaIDlaWszystkich()
+        public void SchematyKregiIGrupyCzworekDlaKontaIDlaWszystkich()
         {
             Baza.Nowa();
             Z("insert into CDN.Konta (Acc_OObID, Acc_Numer, Acc_Nazwa) values (1, '401', 'Zużycie'), (1, '402', 'Usługi'), (1, '501', 'Koszty'), (2, '403', 'Podatki')");

@@ -27,7 +27,7 @@ namespace optimaEdi.Properties
         [ApplicationScopedSetting, DefaultSettingValue("optimaEdi.log")]
         public string LogPlik => (string)this["LogPlik"];
 
-        /// <summary>Id of the import schema for order corrections (J3), 0 for none.</summary>
+        /// <summary>Id of the import schema for order corrections, 0 for none.</summary>
         [ApplicationScopedSetting, DefaultSettingValue("0")]
         public int ZamowieniaKorektySchemat => (int)this["ZamowieniaKorektySchemat"];
 
