@@ -12,15 +12,6 @@ using DokumentLibrary;
 using OP_CSRSLib;
 using System.Runtime.InteropServices;
 
-using DokumentLibraryCore;
-using System.Data;
-using System.Net.NetworkInformation;
-
-using DokumentLibraryCore;
-using System.Data;
-using System.Data.SqlClient;
-using System.Windows.Forms;
-
 
 
 namespace optimaEdi
