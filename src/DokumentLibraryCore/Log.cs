@@ -18,7 +18,7 @@ namespace DokumentLibraryCore
         /// <summary>Path of the log file; none is written while it is empty.</summary>
         public static string Plik = "";
 
-        public static void LogAdd(string tekst, LogType typ = LogType.File, string zrodlo = "", int poziom = 0)
+        public static void LogAdd(string tekst, LogType typ = LogType.File)
         {
             string linia = DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss") + " " + typ + " " + tekst;
             Console.WriteLine(linia);

@@ -12,7 +12,7 @@ namespace optimaEdi
        
         public override dsSchematyImportu.ImportResoult saveToERP(NaglowkiRow row, dsSchematyImportu.ImportSchematRow schemat)
         {
-            Log.LogAdd("uruchomSchemat dsKsi saveToERP", 0);
+            Log.LogAdd("uruchomSchemat dsKsi saveToERP");
 
             string newNumer = "";
             int newID = 0;
@@ -507,7 +507,7 @@ namespace optimaEdi
         /// </summary>
         public override dsSchematyImportu.ImportResoult saveCashToERP(CashOperationsRow row, dsSchematyImportu.ImportSchematRow schemat)
         {
-            Log.LogAdd("uruchomSchemat dsKsi saveCashToERP", 0);
+            Log.LogAdd("uruchomSchemat dsKsi saveCashToERP");
 
             string newNumer = "";
             int newID = 0;

@@ -53,7 +53,7 @@ namespace optimaEdi
                             {
                                 if (i > 0)
                                 {
-                                    DokumentLibraryCore.Log.LogAdd("Logowanie Optima", 0, "", 0);
+                                    DokumentLibraryCore.Log.LogAdd("Logowanie Optima");
                                     Program.ERP.LogIn();
 
                                 }
@@ -63,7 +63,7 @@ namespace optimaEdi
                             if (Sesja == null && Program.ERP.Login != null)
                             {
                                 Sesja = Program.ERP.Login.CreateSession();
-                                DokumentLibraryCore.Log.LogAdd("Otwieram nową sesje Optima", 0, "", 0);
+                                DokumentLibraryCore.Log.LogAdd("Otwieram nową sesje Optima");
                             }
                             #endregion logowanie
                             for (int m = i * porcja1; (m < (i + 1) * porcja1 && m < VatNag.Count); m++)
@@ -82,7 +82,7 @@ namespace optimaEdi
                         }
                         catch (Exception exc)
                         {
-                            DokumentLibraryCore.Log.LogAdd("wystąpił błąd" + exc, 0, "", 0);
+                            DokumentLibraryCore.Log.LogAdd("wystąpił błąd" + exc);
                         }
                         finally
                         {
@@ -91,7 +91,7 @@ namespace optimaEdi
                             if (porcja1 != VatNag.Count)
                             {
                                 Sesja = null;
-                                DokumentLibraryCore.Log.LogAdd("Wylogowanie optima", 0, "", 0);
+                                DokumentLibraryCore.Log.LogAdd("Wylogowanie optima");
                                 Program.ERP.LogOut();
                             }
                         }
@@ -150,7 +150,7 @@ namespace optimaEdi
             }
             catch (Exception ex)
             {
-                DokumentLibraryCore.Log.LogAdd("Błąd procedury " + query + ": " + ex.Message, 0, "", 0);
+                DokumentLibraryCore.Log.LogAdd("Błąd procedury " + query + ": " + ex.Message);
             }
         }
         public void dodajKregiKosztow4ki(string nrKonta, int OkresObrach)
@@ -176,7 +176,7 @@ namespace optimaEdi
             }
             catch (Exception ex)
             {
-                DokumentLibraryCore.Log.LogAdd("Błąd procedury " + query + ": " + ex.Message, 0, "", 0);
+                DokumentLibraryCore.Log.LogAdd("Błąd procedury " + query + ": " + ex.Message);
             }
         }
 
@@ -206,7 +206,7 @@ namespace optimaEdi
             }
             catch (Exception ex)
             {
-                DokumentLibraryCore.Log.LogAdd("Błąd procedury " + query + ": " + ex.Message, 0, "", 0);
+                DokumentLibraryCore.Log.LogAdd("Błąd procedury " + query + ": " + ex.Message);
             }
         }
         /// <summary>
@@ -247,7 +247,7 @@ namespace optimaEdi
             if (Sesja == null && Program.ERP.Login != null)
             {
                 Sesja = Program.ERP.Login.CreateSession();
-                DokumentLibraryCore.Log.LogAdd("Otwieram nową sesje Optima", 0, "", 0);
+                DokumentLibraryCore.Log.LogAdd("Otwieram nową sesje Optima");
             }
 
             CDNHeal.Kategorie kategorie = (CDNHeal.Kategorie)Sesja.CreateObject("CDN.Kategorie", null);
@@ -311,7 +311,7 @@ namespace optimaEdi
             try
             {
 
-                Log.LogAdd("Dodaje zapis w rejestrze w Optimie :" + row.VaN_Dokument, 0, "", 0);
+                Log.LogAdd("Dodaje zapis w rejestrze w Optimie :" + row.VaN_Dokument);
 
                 CDNBase.ICollection FormyPlatnosci = (CDNBase.ICollection)Sesja.CreateObject("CDN.FormyPlatnosci");
                 CDNBase.ICollection RejVAT = (CDNBase.ICollection)Sesja.CreateObject("CDN.RejestryVAT");
@@ -411,13 +411,13 @@ namespace optimaEdi
                     dsKsiegowosc.VatElemRow elemR = (dsKsiegowosc.VatElemRow)rowele;
 
 
-                    DokumentLibraryCore.Log.LogAdd("Dodaje element Stawka:" + elemR.VaT_Stawka.ToString() + " kwota " + elemR.VaT_Netto.ToString() + ",dok :" + elemR.VaT_KatOpis, 0, "", 0);
+                    DokumentLibraryCore.Log.LogAdd("Dodaje element Stawka:" + elemR.VaT_Stawka.ToString() + " kwota " + elemR.VaT_Netto.ToString() + ",dok :" + elemR.VaT_KatOpis);
 
                     DodajElementyDoRejestru(RejestrVAT, elemR);
                 }
                 #endregion elementy
 
-                DokumentLibraryCore.Log.LogAdd("Zapisuje dokument rejestru VAT " + row.VaN_Dokument, 0, "", 0);
+                DokumentLibraryCore.Log.LogAdd("Zapisuje dokument rejestru VAT " + row.VaN_Dokument);
 
 
 
@@ -443,16 +443,16 @@ namespace optimaEdi
                 {
                     Sesja.Save();
                 }
-                DokumentLibraryCore.Log.LogAdd("Dodaje informacje do Loga importu " + row.VaN_Dokument, 0, "", 0);
+                DokumentLibraryCore.Log.LogAdd("Dodaje informacje do Loga importu " + row.VaN_Dokument);
                 dodajImportDoLoga(dsKsiegowosc.RodzajImportu.VAT, row.VaN_VaNID, RejestrVAT.ID, impSesja, dsKsiegowosc.StanImportu.ZAIMPORTOWANY);
-                DokumentLibraryCore.Log.LogAdd("Dokument dodany " + row.VaN_Dokument, 0, "", 0);
+                DokumentLibraryCore.Log.LogAdd("Dokument dodany " + row.VaN_Dokument);
 
 
 
             }
             catch (Exception exc)
             {
-                DokumentLibraryCore.Log.LogAdd("Wystąpił błąd podczas dodawania rejestru " + exc, 0, "", 0);
+                DokumentLibraryCore.Log.LogAdd("Wystąpił błąd podczas dodawania rejestru " + exc);
             }
 
         }
@@ -519,7 +519,7 @@ namespace optimaEdi
                 }
                 else
                 {
-                    Log.LogAdd("Brak kategori: K_" + elemR.VaT_Kategoria,0, "",0);
+                    Log.LogAdd("Brak kategori: K_" + elemR.VaT_Kategoria);
                 }
                 kwotaDod.Kwota = elemR.VaT_WartoscZak;
 
@@ -547,7 +547,7 @@ namespace optimaEdi
                 if (Sesja == null && Program.ERP.Login != null)
                 {
                     Sesja = Program.ERP.Login.CreateSession();
-                    DokumentLibraryCore.Log.LogAdd("Otwieram nową sesje Optima", 0, "", 0);
+                    DokumentLibraryCore.Log.LogAdd("Otwieram nową sesje Optima");
                 }
                 if (ile == 0)
                 {
@@ -582,7 +582,7 @@ namespace optimaEdi
                         // never imported.
                         if (Dekret_row.DeN_DataOpe <= ostatnieKsiegowanie)
                         {
-                            DokumentLibraryCore.Log.LogAdd("Data dekretu " + Dekret_row.DeN_DataOpe.ToString() + " :" + Dekret_row.DeN_DataOpe.ToString() + " jest większa niż data ostatniego księgowania 'na czysto' :" + ostatnieKsiegowanie.ToString(), 0, "", 0);
+                            DokumentLibraryCore.Log.LogAdd("Data dekretu " + Dekret_row.DeN_DataOpe.ToString() + " :" + Dekret_row.DeN_DataOpe.ToString() + " jest większa niż data ostatniego księgowania 'na czysto' :" + ostatnieKsiegowanie.ToString());
 
 
                         }
@@ -637,7 +637,7 @@ namespace optimaEdi
 
                                 if (sesjaPoKazdymZapisije == false)
                                 {
-                                    DokumentLibraryCore.Log.LogAdd("Zapisuje sesje zawierającą paczkę dokumentów", 0, "", 0);
+                                    DokumentLibraryCore.Log.LogAdd("Zapisuje sesje zawierającą paczkę dokumentów");
 
                                     try
                                     {
@@ -648,7 +648,7 @@ namespace optimaEdi
                                     }
                                     catch (Exception ex)
                                     {
-                                        DokumentLibraryCore.Log.LogAdd("Wycofuje informacje z loga o imporcie dla sesji:" + impSesja.ToString() + " rekordy od " + (idiJ + 1).ToString() + " do " + id.ToString(), 0, "", 0);
+                                        DokumentLibraryCore.Log.LogAdd("Wycofuje informacje z loga o imporcie dla sesji:" + impSesja.ToString() + " rekordy od " + (idiJ + 1).ToString() + " do " + id.ToString());
                                         // Removes the import log rows (ImE_Id in the range idiJ+1
                                         // to id) for documents that the failed save did not store.
                                         string zestawieniejukRem = "delete [dbo].[ImpElem] where [ImE_ImpId] = " + impSesja.ToString() + " and ImE_Id >" + idiJ.ToString() + " and  ImE_Id<=" + id.ToString();
@@ -658,14 +658,14 @@ namespace optimaEdi
                                     }
                                     try
                                     {
-                                        DokumentLibraryCore.Log.LogAdd("Uruchamiam GC:", 0, "", 0);
+                                        DokumentLibraryCore.Log.LogAdd("Uruchamiam GC:");
                                         GC.Collect();
                                         GC.WaitForPendingFinalizers();
                                     }
                                     catch (Exception ex)
                                     {
 
-                                        DokumentLibraryCore.Log.LogAdd("Bład podczas GC" + ex, 0, "", 0);
+                                        DokumentLibraryCore.Log.LogAdd("Bład podczas GC" + ex);
 
 
                                     }
@@ -716,7 +716,7 @@ namespace optimaEdi
             }
             catch (Exception exc)
             {
-                DokumentLibraryCore.Log.LogAdd("Błąd podczas usuwania dokumentu id:" + Id.ToString(), 0, "", 0);
+                DokumentLibraryCore.Log.LogAdd("Błąd podczas usuwania dokumentu id:" + Id.ToString());
                 // The failed deletion goes with its session, and the caller keeps the log entry.
                 Sesja.Dispose();
                 Sesja = null;
@@ -740,16 +740,16 @@ namespace optimaEdi
                 // Optima id 0.
                 if (DekElem.Select("DeE_DeNId =" + row.DeN_DeNId.ToString()).Length == 0)
                 {
-                     DokumentLibraryCore.Log.LogAdd("Dodaje bez pozycji!! " + row.DeN_IdentKsieg + " data : " + row.DeN_DataOpe.ToString(), 0, "", 0);
-                    DokumentLibraryCore.Log.LogAdd("Dodaje informacje do Loga o imporcie " + row.DeN_IdentKsieg, 0, "", 0);
+                     DokumentLibraryCore.Log.LogAdd("Dodaje bez pozycji!! " + row.DeN_IdentKsieg + " data : " + row.DeN_DataOpe.ToString());
+                    DokumentLibraryCore.Log.LogAdd("Dodaje informacje do Loga o imporcie " + row.DeN_IdentKsieg);
                     Id = dodajImportDoLoga(dsKsiegowosc.RodzajImportu.DEKRET, row.DeN_DeNId, 0, impSesja, dsKsiegowosc.StanImportu.ZAIMPORTOWANY);
-                    DokumentLibraryCore.Log.LogAdd("Log zapisany " + row.DeN_IdentKsieg, 0, "", 0);
+                    DokumentLibraryCore.Log.LogAdd("Log zapisany " + row.DeN_IdentKsieg);
 
                 }
                 else
                 {
 
-                    DokumentLibraryCore.Log.LogAdd("Dodaje dekret do optimy " + row.DeN_IdentKsieg + " data : " + row.DeN_DataOpe.ToString(), 0, "", 0);
+                    DokumentLibraryCore.Log.LogAdd("Dodaje dekret do optimy " + row.DeN_IdentKsieg + " data : " + row.DeN_DataOpe.ToString());
                     IKonfiguracja Konfiguracja = (CDNKONFIGLib.IKonfiguracja)Sesja.Login.CreateObject("CDNKonfig.Konfiguracja");
                     CDNBase.ICollection Waluty = (CDNBase.ICollection)Sesja.CreateObject("CDN.Waluty");
 
@@ -796,7 +796,7 @@ namespace optimaEdi
                         {
 
                             dsKsiegowosc.DekElemRow elemR = (dsKsiegowosc.DekElemRow)rowele;
-                            DokumentLibraryCore.Log.LogAdd("Dodaje element dekretu " + elemR.DeE_Dokument + " konto Wn:" + elemR.DeE_KontoWn + ", kontoMa :" + elemR.DeE_KontoMa + ", kwota :" + elemR.DeE_Kwota.ToString(), 0, "", 0);
+                            DokumentLibraryCore.Log.LogAdd("Dodaje element dekretu " + elemR.DeE_Dokument + " konto Wn:" + elemR.DeE_KontoWn + ", kontoMa :" + elemR.DeE_KontoMa + ", kwota :" + elemR.DeE_Kwota.ToString());
 
 
                             CDNKH.IDekretElement dekElem = (CDNKH.IDekretElement)dekrety_el.AddNew();
@@ -822,7 +822,7 @@ namespace optimaEdi
                                     }
                                     catch (Exception exc)
                                     {
-                                        DokumentLibraryCore.Log.LogAdd("Problem przy dodawaniu konta WN " + elemR.DeE_KontoWn, 0, "", 0);
+                                        DokumentLibraryCore.Log.LogAdd("Problem przy dodawaniu konta WN " + elemR.DeE_KontoWn);
                                     }
 
                                 }
@@ -836,13 +836,13 @@ namespace optimaEdi
                                     }
                                     catch (Exception exc)
                                     {
-                                        DokumentLibraryCore.Log.LogAdd("Problem przy dodawaniu konta MA " + elemR.DeE_KontoMa, 0, "", 0);
+                                        DokumentLibraryCore.Log.LogAdd("Problem przy dodawaniu konta MA " + elemR.DeE_KontoMa);
                                     }
                                 }
                             if (dekElem.KontoMa == null && dekElem.KontoWn == null)
                             {
                                 
-                                DokumentLibraryCore.Log.LogAdd("Problem z ustaleniem konta " + elemR.DeE_KontoMa + "," + elemR.DeE_KontoWn, 0, "", 0);
+                                DokumentLibraryCore.Log.LogAdd("Problem z ustaleniem konta " + elemR.DeE_KontoMa + "," + elemR.DeE_KontoWn);
                             }
                             if (elemR.DeE_Dokument != "")
                             {
@@ -908,34 +908,34 @@ namespace optimaEdi
 
                             }
 
-                            DokumentLibraryCore.Log.LogAdd("WN :" + kontWn + " MA:" + kontMa, 0, "", 0);
+                            DokumentLibraryCore.Log.LogAdd("WN :" + kontWn + " MA:" + kontMa);
 
                         }
                         if (ZapiszSesje==true)
                         {
-                            DokumentLibraryCore.Log.LogAdd("Dodaje zapisuje dekret " + row.DeN_IdentKsieg, 0, "", 0);
+                            DokumentLibraryCore.Log.LogAdd("Dodaje zapisuje dekret " + row.DeN_IdentKsieg);
                             Sesja.Save();
                         }
 
-                        DokumentLibraryCore.Log.LogAdd("Dodaje informacje do Loga " + row.DeN_IdentKsieg, 0, "", 0);
+                        DokumentLibraryCore.Log.LogAdd("Dodaje informacje do Loga " + row.DeN_IdentKsieg);
                         // The log entry is written only after the save (when ZapiszSesje is set),
                         // and it stores Optima's id for the entry.
                         Id = dodajImportDoLoga(dsKsiegowosc.RodzajImportu.DEKRET, row.DeN_DeNId, dekret.ID, impSesja, dsKsiegowosc.StanImportu.ZAIMPORTOWANY);
-                    DokumentLibraryCore.Log.LogAdd("Dekret zapisany " + row.DeN_IdentKsieg, 0, "", 0);
+                    DokumentLibraryCore.Log.LogAdd("Dekret zapisany " + row.DeN_IdentKsieg);
 
                 }
             }
             catch (OutOfMemoryException oome)
             {
-                DokumentLibraryCore.Log.LogAdd("Brak pamięci podczas dodawania dekretu " + row.DeN_IdentKsieg, 0, "", 0);
+                DokumentLibraryCore.Log.LogAdd("Brak pamięci podczas dodawania dekretu " + row.DeN_IdentKsieg);
             }
             catch (Exception exc)
             {
-                DokumentLibraryCore.Log.LogAdd(exc.Message + "Błąd podczas dodawania dekretu " + row.DeN_IdentKsieg + " do optima ", 0, "", 0);
+                DokumentLibraryCore.Log.LogAdd(exc.Message + "Błąd podczas dodawania dekretu " + row.DeN_IdentKsieg + " do optima ");
                 // The failed header goes with its session: the new one replaces the class field too,
                 // so the retry and the headers after it go into the session that is saved.
                 this.Sesja = Sesja = Program.ERP.Login.CreateSession();
-                DokumentLibraryCore.Log.LogAdd("Otwieram nową sesje Optima", 0, "", 0);
+                DokumentLibraryCore.Log.LogAdd("Otwieram nową sesje Optima");
                 // When a settled document was deleted, the user is warned and the header is
                 // retried once with settling off. rozliczaj false ensures there is no second
                 // retry.
@@ -960,7 +960,7 @@ namespace optimaEdi
         public void SprawdzZmienioneZapisy(dsKsiegowosc.RodzajImportu r, int impSes)
         {
 
-            Log.LogAdd("Sprawdzam dokumenty powtórnie wysłane do importu", 0, "", 0);
+            Log.LogAdd("Sprawdzam dokumenty powtórnie wysłane do importu");
             ImportElem.Clear();
             string Query;
             if (r == RodzajImportu.DEKRET)
@@ -978,7 +978,7 @@ namespace optimaEdi
             }
             catch (Exception exc)
             {
-                Log.LogAdd("Błąd podczas próby pobrania informacjo o powtórnym imporcie " + exc, 0, "", 0);
+                Log.LogAdd("Błąd podczas próby pobrania informacjo o powtórnym imporcie " + exc);
                 return;
             }
 
@@ -987,13 +987,13 @@ namespace optimaEdi
 
             foreach (dsKsiegowosc.ImportElemRow impelRow in ImportElem)
             {
-                Log.LogAdd(impelRow.IdentyfikatorKsiegowy + " był już importowany", 0, "", 0);
+                Log.LogAdd(impelRow.IdentyfikatorKsiegowy + " był już importowany");
                 bool czyOverwrite = false;
                 // A newer Optima timestamp than the import timestamp means the document was edited
                 // after it was imported.
                 if (impelRow.ImE_TSImport < impelRow.ImE_TSOptima)
                 {
-                    Log.LogAdd(impelRow.IdentyfikatorKsiegowy + " był modyfikowany w Optimie", 0, "", 0);
+                    Log.LogAdd(impelRow.IdentyfikatorKsiegowy + " był modyfikowany w Optimie");
                     // Once the user ticks the remember option, the last answer is applied to all
                     // remaining documents without asking again.
                     if (ppif.Zapamietaj == false)
@@ -1005,7 +1005,7 @@ namespace optimaEdi
                     if (ppif.Odp == PowtornyImportPytanieForm.Odpowiedz.Kasowanie_Podmien)
                     {
                         czyOverwrite = true;
-                        Log.LogAdd(impelRow.IdentyfikatorKsiegowy + " zostanie zastąpiony : Decyzja użytkownika ", 0, "", 0);
+                        Log.LogAdd(impelRow.IdentyfikatorKsiegowy + " zostanie zastąpiony : Decyzja użytkownika ");
                     }
                     else if (ppif.Odp == PowtornyImportPytanieForm.Odpowiedz.Pomin)
                     {
@@ -1013,21 +1013,21 @@ namespace optimaEdi
                         // A POMIN log entry makes the document skipped in this import and in later
                         // ones.
                         dodajImportDoLoga(r, impelRow.NewDokId, 0, impSes, dsKsiegowosc.StanImportu.POMIN);
-                        Log.LogAdd(impelRow.IdentyfikatorKsiegowy + " zostani pominięty przy tym i następnym imporcie : Decyzja użytkownika informacja w logu została zaktualizowana", 0, "", 0);
+                        Log.LogAdd(impelRow.IdentyfikatorKsiegowy + " zostani pominięty przy tym i następnym imporcie : Decyzja użytkownika informacja w logu została zaktualizowana");
 
                     }
 
                 }
                 else
                 {
-                    Log.LogAdd(impelRow.IdentyfikatorKsiegowy + " zostanie usuniety i podmieniony ponieważ nie był zmodyfikowany w optimie", 0, "", 0);
+                    Log.LogAdd(impelRow.IdentyfikatorKsiegowy + " zostanie usuniety i podmieniony ponieważ nie był zmodyfikowany w optimie");
                     czyOverwrite = true;
                 }
 
                 if (czyOverwrite)
                 {
                     usunieto = true;
-                    Log.LogAdd(impelRow.IdentyfikatorKsiegowy + " jest usuwany ", 0, "", 0);
+                    Log.LogAdd(impelRow.IdentyfikatorKsiegowy + " jest usuwany ");
 
                     if (r==RodzajImportu.DEKRET)
                     {
@@ -1037,7 +1037,7 @@ namespace optimaEdi
                     {
                         usunVatOptima(impelRow.ImE_OptimaId); 
                     }
-                    Log.LogAdd(impelRow.IdentyfikatorKsiegowy + " zmieniana jest informacje w logu poprzedniego importu ", 0, "", 0);
+                    Log.LogAdd(impelRow.IdentyfikatorKsiegowy + " zmieniana jest informacje w logu poprzedniego importu ");
                     wycofajLoga(impelRow);
                 }
             }
@@ -1047,7 +1047,7 @@ namespace optimaEdi
             if (usunieto)
             {
                 Sesja = null;
-                Log.LogAdd("Sesja Optimy zostaje wyzerowana ", 0, "", 0);
+                Log.LogAdd("Sesja Optimy zostaje wyzerowana ");
             }
         }
         #endregion

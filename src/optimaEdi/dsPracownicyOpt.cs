@@ -25,7 +25,7 @@ namespace optimaEdi
             if (Sesja==null && Program.ERP.Login!=null)
             {
                 Sesja = Program.ERP.Login.CreateSession();
-                Log.LogAdd("Otwieram nową sesje Optima", 0, "",0);
+                Log.LogAdd("Otwieram nową sesje Optima");
             }
             Pracownicy modPrac = (Pracownicy)Sesja.CreateObject("CDN.Pracownicy", null);
         
@@ -78,7 +78,7 @@ namespace optimaEdi
                         }
                         catch (Exception saveError)
                         {
-                            Log.LogAdd("Wystapił błąd podczas zapisu kontrahenta :" + saveError.Message, 0, "",0);
+                            Log.LogAdd("Wystapił błąd podczas zapisu kontrahenta :" + saveError.Message);
                             r.Info = "BŁAD: " + saveError.Message;
                             // Forcing a collection after a failed save lets COM wrappers from the
                             // failed attempt be finalized before the next row is processed.
@@ -118,7 +118,7 @@ namespace optimaEdi
             if (Sesja == null && Program.ERP.Login != null)
             {
                 Sesja = Program.ERP.Login.CreateSession();
-                Log.LogAdd("Otwieram nową sesje Optima", 0, "", 0);
+                Log.LogAdd("Otwieram nową sesje Optima");
             }
             Pracownicy modPrac = (Pracownicy)Sesja.CreateObject("CDN.Pracownicy", null);
             foreach (dsPracownicy.PracownicyRow r in Pracownicy)
@@ -159,7 +159,7 @@ namespace optimaEdi
                                 }
                                 catch (Exception saveError)
                                 {
-                                    Log.LogAdd("Wystapił błąd podczas zapisu kontrahenta :" + saveError.Message, 0, "", 0);
+                                    Log.LogAdd("Wystapił błąd podczas zapisu kontrahenta :" + saveError.Message);
                                     // Appends to Info rather than overwriting it, so any earlier
                                     // text on the row stays in front of the error.
                                     r.Info += "BŁĄD:" + saveError.Message;
@@ -261,7 +261,7 @@ namespace optimaEdi
                     }
                     catch (Exception saveError)
                     {
-                        Log.LogAdd("Wystapił błąd podczas zapisu kontrahenta :" + saveError.Message, 0, "", 0);
+                        Log.LogAdd("Wystapił błąd podczas zapisu kontrahenta :" + saveError.Message);
                         pr.Info = "BŁAD: " + saveError.Message;
                         GC.Collect();
                         GC.WaitForPendingFinalizers();
@@ -375,7 +375,7 @@ namespace optimaEdi
                             }
                             catch (Exception saveError)
                             {
-                                Log.LogAdd("Wystapił błąd podczas zapisu kontrahenta :" + saveError.Message, 0, "", 0);
+                                Log.LogAdd("Wystapił błąd podczas zapisu kontrahenta :" + saveError.Message);
                                 pr.Info += "BŁĄD:" + saveError.Message;
                                 GC.Collect();
                                 GC.WaitForPendingFinalizers();
