@@ -68,7 +68,7 @@ namespace DokumentLibrary
         {
             RodzajImportu r = schemat.Isc_Rodzaj == dsSchematyImportu.RodzajSchematu.KsiegowoscVat ? RodzajImportu.VAT : RodzajImportu.DEKRET;
             bool vat = r == RodzajImportu.VAT;
-            DataTable nag = vat ? (DataTable)VatNag : DekNag;
+            DataTable nag = vat ? VatNag : DekNag;
             string idNag = vat ? "VaN_VaNID" : "DeN_DeNId", ident = vat ? "VaN_IdentKsieg" : "DeN_IdentKsieg";
             string zNag = " from " + nag.TableName + " where " + (schemat.Isc_Warunek == "" ? "1 = 1" : schemat.Isc_Warunek);
             int impSesja = Convert.ToInt32(Erp.Polecenie(Erp.conn, "select ISNULL(max(ImE_ImpId), 0) + 1 from dbo.ImpElem"));
@@ -94,7 +94,7 @@ namespace DokumentLibrary
                     foreach (DataRow row in nag.Select(idNag + " = " + p[0])) nag.Rows.Remove(row);
                 }
                 string el = vat ? "VatElem where VaT_VaNID" : "DekElem where DeE_DeNId";
-                new SqlDataAdapter("select * from " + el + " in (select " + idNag + zNag + ")", Erp.remoteConn).Fill(vat ? (DataTable)VatElem : DekElem);
+                new SqlDataAdapter("select * from " + el + " in (select " + idNag + zNag + ")", Erp.remoteConn).Fill(vat ? VatElem : DekElem);
                 object data = Erp.Polecenie(Erp.conn, "select max(DeN_DataOpe) from CDN.DekretyNag where DeN_Bufor = 0");
                 ostatnieKsiegowanie = data is DateTime ? (DateTime)data : DateTime.MinValue;
             }

@@ -32,7 +32,7 @@ namespace optimaEdi
 			ERP.LogIn();
 			if ((Sesja == null) && (Program.ERP.Login != null))
 			{
-				Sesja = (AdoSession)Program.ERP.Login.CreateSession();
+				Sesja = Program.ERP.Login.CreateSession();
 				Log.LogAdd("Otwieram nową sesje Optima");
 			}
 

@@ -40,10 +40,10 @@ namespace optimaEdi
             String s = a.Nazwa1;
             a.Kod = "NOWY_C#";
 
-            a.Stawka = (decimal)22.00;
+            a.Stawka = 22.00m;
             a.StawkaVat = "22.00";
             a.StawkaVatZak = "22.00";
-            a.StawkaZak = (decimal)22.00;
+            a.StawkaZak = 22.00m;
             a.JM = "SZT";
 
             Sesja.Save();
@@ -276,7 +276,7 @@ namespace optimaEdi
                                 dsDokument.KorektaZamowieniaRow[] zamRow = (dsDokument.KorektaZamowieniaRow[])KorektaZamowienia.Select("TrE_DoKorekty<>0 and TrE_TwrId=" + fsElementRow.TrE_TwrId.ToString());
                                 if (zamRow.Length != 0)
                                 {
-                                    if (fsElementRow.TrE_DoKorekty != (decimal)0)
+                                    if (fsElementRow.TrE_DoKorekty != 0)
                                     {
                                         // Quantity offered for this line is the smaller of what
                                         // the order still needs corrected and what the invoice
@@ -580,7 +580,7 @@ namespace optimaEdi
 
 
 
-                CDNBase.ICollection dokumenty = (CDNBase.ICollection)kontakt.Dokumenty;
+                CDNBase.ICollection dokumenty = kontakt.Dokumenty;
 
 
                 // One relation object per document, so every document in the list is linked.

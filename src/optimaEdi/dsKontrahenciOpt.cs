@@ -40,7 +40,7 @@ namespace optimaEdi
 
 			if ((Sesja == null) && (Program.ERP.Login != null))
 			{
-				Sesja = (AdoSession)Program.ERP.Login.CreateSession();
+				Sesja = Program.ERP.Login.CreateSession();
 				Log.LogAdd("Otwieram nową sesje Optima");
 			}
 
@@ -193,7 +193,7 @@ namespace optimaEdi
 			if (Kontrahenci == null)
 			{
 				// The VAT import looks contractors up before any save opened the session.
-				if (Sesja == null) Sesja = (AdoSession)Program.ERP.Login.CreateSession();
+				if (Sesja == null) Sesja = Program.ERP.Login.CreateSession();
 				Kontrahenci = (ICollection)Sesja.CreateObject("CDN.Kontrahenci");
 			}
 			try
@@ -209,7 +209,7 @@ namespace optimaEdi
 			CDNHeal.IKontrahent Kontrahent = null;
 			if (Kontrahenci == null)
 			{
-				if (Sesja == null) Sesja = (AdoSession)Program.ERP.Login.CreateSession();
+				if (Sesja == null) Sesja = Program.ERP.Login.CreateSession();
 				Kontrahenci = (ICollection)Sesja.CreateObject("CDN.Kontrahenci");
 			}
 			try

@@ -398,7 +398,7 @@ namespace optimaEdi
                 OP_KASBOLib.FormaPlatnosci fp = (OP_KASBOLib.FormaPlatnosci)FormyPlatnosci["FPl_Nazwa = '" + row.VaN_FPNazwa.Replace("'", "''") + "'"];
                 if (fp != null)
                 {
-                    RejestrVAT.FormaPlatnosci = (OP_KASBOLib.FormaPlatnosci)fp;
+                    RejestrVAT.FormaPlatnosci = fp;
 
                 }
                 RejestrVAT.Termin = row.VaN_TerminPlatn;
@@ -892,7 +892,7 @@ namespace optimaEdi
                             string kontWn = "";
                             try
                             {
-                                kontWn = ((CDNKH.IKonto)dekElement.KontoWn).Numer;
+                                kontWn = dekElement.KontoWn.Numer;
                             }
                             catch
                             {
@@ -901,7 +901,7 @@ namespace optimaEdi
                             string kontMa = "";
                             try
                             {
-                                kontMa = ((CDNKH.IKonto)dekElement.KontoMa).Numer;
+                                kontMa = dekElement.KontoMa.Numer;
                             }
                             catch
                             {
