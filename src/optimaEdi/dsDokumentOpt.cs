@@ -315,7 +315,7 @@ namespace optimaEdi
                             // tworze nowy dokument
                             CDNHlmn.IDokumentHaMag Dokument = (CDNHlmn.IDokumentHaMag)FaKOr.AddNew(null);
                             int Korekta = 1;
-                            int tdo_faktura = 302;
+                            int tdo_faktura = (int)OP_KASBOLib.OP_KASBO_TYP.OP_KASBO_FAKTURA_SPRZEDAZY;
 
                             // Kind is type * 1000 plus the correction kind: 302 * 1000 + 1 =
                             // 302001.
