@@ -51,8 +51,6 @@ namespace optimaEdi
 				Kontrahenci = (ICollection)Sesja.CreateObject("CDN.Kontrahenci");
 			}
 
-			Kontrahent = null;
-
 			// patrzymy czy juz jest Kontrahent po Nip
 
 			Log.LogAdd("Szukamy Kontrahenta");

@@ -12,61 +12,61 @@ namespace optimaEdi
                 Erp.ERP.LogIn();
                 // Session and document are reused only when both were injected; otherwise a new
                 // session is opened below.
-                bool sprawdz = SesjaObj != null && DokumentObj != null;
+                bool istniejacaSesja = SesjaObj != null && DokumentObj != null;
                 base.getLinesFromDb(row.Id);
                 RetVal = new DokumentLibraryCore.dsSchematyImportu.ImportResoult();
 
                 //utworzenie sesji
-                CDNBase.AdoSession tmpSqsja = this.SesjaObj;
-                if (!sprawdz)
+                CDNBase.AdoSession Sesja = this.SesjaObj;
+                if (!istniejacaSesja)
                 {
                     Program.ERP.LogIn();
-                    tmpSqsja = Program.ERP.Login.CreateSession();
+                    Sesja = Program.ERP.Login.CreateSession();
                 }
 
                 try
                 {
-                    CDNHlmn.IDokumentHaMag FsObj = this.DokumentObj;
+                    CDNHlmn.IDokumentHaMag dokument = this.DokumentObj;
                     CDNHlmn.IPodArkuszInwNag nag = null;
 
 
                     if (schemat.Isc_Parm1 == "AI")
                     {
-                        CDNBase.IAdoCollection aResults = (CDNBase.IAdoCollection)tmpSqsja.CreateObject("CDN.PodArkuszInwenNag", null);
-                        nag = (CDNHlmn.IPodArkuszInwNag)aResults.AddNew(null);
+                        CDNBase.IAdoCollection arkusze = (CDNBase.IAdoCollection)Sesja.CreateObject("CDN.PodArkuszInwenNag", null);
+                        nag = (CDNHlmn.IPodArkuszInwNag)arkusze.AddNew(null);
                         nag.TrNId = row.ErpId;
                         nag.Opis = row.NumberString;
                     }
                     else
                     {
                         //generowanie dokumentu HaMag
-                        CDNHlmn.DokumentyHaMag hamg = (CDNHlmn.DokumentyHaMag)tmpSqsja.CreateObject("CDN.DokumentyHaMag", null);
-                        FsObj = (CDNHlmn.IDokumentHaMag)hamg.AddNew(null);
+                        CDNHlmn.DokumentyHaMag dokumenty = (CDNHlmn.DokumentyHaMag)Sesja.CreateObject("CDN.DokumentyHaMag", null);
+                        dokument = (CDNHlmn.IDokumentHaMag)dokumenty.AddNew(null);
                         int DokTyp = 311;
                         // Rodzaj is the document type times 1000, here 311000.
                         int Rodzaj = DokTyp * 1000;
 
-                        FsObj.Rodzaj = Rodzaj;
-                        FsObj.TypDokumentu = DokTyp;
-                        FsObj.NumerObcy = row.NumberString;
-                        FsObj.Bufor = 0;
-                        FsObj.PodID = 1;
-                        FsObj.PodmiotTyp = 1;
+                        dokument.Rodzaj = Rodzaj;
+                        dokument.TypDokumentu = DokTyp;
+                        dokument.NumerObcy = row.NumberString;
+                        dokument.Bufor = 0;
+                        dokument.PodID = 1;
+                        dokument.PodmiotTyp = 1;
 
-                        CDNHlmn.Magazyny cMagazyny = (CDNHlmn.Magazyny)tmpSqsja.CreateObject("CDN.Magazyny", null);
+                        CDNHlmn.Magazyny magazyny = (CDNHlmn.Magazyny)Sesja.CreateObject("CDN.Magazyny", null);
                         // Looks the storage location up by filter text built from RepositoryId, so
                         // it must match an existing Mag_MagId.
-                        CDNHlmn.Magazyn cMagNrFiltr = (CDNHlmn.Magazyn)cMagazyny["Mag_MagId =" + row.RepositoryId.ToString()];
-                        FsObj.MagazynZrodlowy = cMagNrFiltr;
+                        CDNHlmn.Magazyn magazyn = (CDNHlmn.Magazyn)magazyny["Mag_MagId =" + row.RepositoryId.ToString()];
+                        dokument.MagazynZrodlowy = magazyn;
 
                         // nadawanie artykułów
                         getLinesFromDb(row.Id);
-                        var listPozFaktury = FsObj.Elementy;
+                        var elementy = dokument.Elementy;
                         int idx = 0;
                         // Line order follows WmsLines, which the call above fills for this row.
                         foreach (dsWmsDocuments.WmsLinesRow rowLines in WmsLines)
                         {
-                            CDNHlmn.IElementHaMag ePozycja = (CDNHlmn.IElementHaMag)listPozFaktury.AddNew(null);
+                            CDNHlmn.IElementHaMag ePozycja = (CDNHlmn.IElementHaMag)elementy.AddNew(null);
                             Log.LogAdd("[" + idx.ToString() + "]Dodje pozycjw WMS " + rowLines.ItemCode + "-" + rowLines.Quantity.ToString());
                             ePozycja.TowarKod = rowLines.ItemCode;
                             // Ilosc and IloscJM both get the WMS quantity unchanged, which assumes
@@ -80,13 +80,13 @@ namespace optimaEdi
                             if ((idx % 50 == 0))
                             {
                                 DokumentLibraryCore.Log.LogAdd("Zapisuje sesje ");
-                                tmpSqsja.Save();
+                                Sesja.Save();
                             }
                         }
                     }
 
 
-                    tmpSqsja.Save();
+                    Sesja.Save();
 
                     // On the "AI" path the result describes the inventory header just saved.
                     if (nag != null)
@@ -96,9 +96,9 @@ namespace optimaEdi
                     }
                     else
                     {
-                        RetVal.Id = FsObj.ID;
-                        RetVal.Numer = FsObj.NumerPelny;
-                        RetVal.Type = FsObj.TypDokumentu;
+                        RetVal.Id = dokument.ID;
+                        RetVal.Numer = dokument.NumerPelny;
+                        RetVal.Type = dokument.TypDokumentu;
                     }
 
                 }
@@ -106,10 +106,10 @@ namespace optimaEdi
                 {
                     //recreate session
                     Log.LogAdd("Błąd podczas tworzenia dokumentu. Tworzę nową sesje " + ex);
-                    tmpSqsja.Dispose();
+                    Sesja.Dispose();
                     // On any failure the failed session is released, an injected one is replaced,
                     // and null tells the caller that nothing was saved.
-                    if (sprawdz) SesjaObj = Program.ERP.Login.CreateSession();
+                    if (istniejacaSesja) SesjaObj = Program.ERP.Login.CreateSession();
                     RetVal = null;
 
                 }
