@@ -29,7 +29,7 @@ namespace DokumentLibrary
         public static List<int> bledy = new List<int>();
         public static List<string> bledyNumery = new List<string>();
         /// <summary>Stops the journal import after the current header.</summary>
-        public static bool Przeriwj;
+        public static bool Przerwij;
         /// <summary>Set when the source rows could not be read; no journal entry is then imported.</summary>
         public bool Bledne;
         /// <summary>The ERP's last date of posted (not buffered) journal entries.</summary>
@@ -52,8 +52,8 @@ namespace DokumentLibrary
             Tables.Add(ImportElem);
         }
 
-        public abstract void saveVatToOptima(int impSesja, int porcja = 0, bool SessionAferEach = true, dsSchematyImportu.ImportSchematRow schemat = null);
-        public abstract void saveDekToOptima(int impSesja, int paczka, bool sesjaPoKazdymZapisije, int ile, string rodzaj, string rejestr, DateTime odDek, DateTime doDek, bool rozliczaj);
+        public abstract void saveVatToOptima(int impSesja, int porcja = 0, bool SessionAfterEach = true, dsSchematyImportu.ImportSchematRow schemat = null);
+        public abstract void saveDekToOptima(int impSesja, int paczka, bool sesjaPoKazdymZapisie, int ile, string rodzaj, string rejestr, DateTime odDek, DateTime doDek, bool rozliczaj);
         public abstract void usunVatOptima(int Id);
         public abstract void usunDekretOptima(int Id);
 

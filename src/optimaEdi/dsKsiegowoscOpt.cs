@@ -22,7 +22,7 @@ namespace optimaEdi
     public class dsKsiegowoscOpt : dsKsiegowosc
     {
         AdoSession Sesja;
-        public override void saveVatToOptima(int impSesja, int porcja = 0, bool SessionAferEach = true, dsSchematyImportu.ImportSchematRow schemat = null)
+        public override void saveVatToOptima(int impSesja, int porcja = 0, bool SessionAfterEach = true, dsSchematyImportu.ImportSchematRow schemat = null)
         {
 
             if (VatNag.Count > 0)
@@ -35,11 +35,10 @@ namespace optimaEdi
                     // The default VAT register comes from the import schema's first parameter, so
                     // schemat has to be passed.
                     DokumentLibrary.dsKsiegowosc.DefaultRejestrVAT = schemat.Isc_Parm1; // ustalenie rejestru
-                    int porcja1 = porcja; // inicjacja ile rekordów trzeba dodać
-                    // The records are processed in batches of porcja1. For example, with 250
+                    // The records are processed in batches of porcja. For example, with 250
                     // headers and porcja 100, i runs 0, 1, 2 and covers indexes 0-99, 100-199 and
                     // 200-249. If porcja is 0, everything goes in one pass.
-                    for (int i = 0; i * porcja1 < VatNag.Count; i++)
+                    for (int i = 0; i * porcja < VatNag.Count; i++)
                     {
 
                         try
@@ -49,7 +48,7 @@ namespace optimaEdi
                             // A fresh login per batch happens only in batch mode and only from the
                             // second batch on. The first batch uses the login that is already
                             // open.
-                            if (porcja1 != VatNag.Count)
+                            if (porcja != VatNag.Count)
                             {
                                 if (i > 0)
                                 {
@@ -66,16 +65,16 @@ namespace optimaEdi
                                 DokumentLibraryCore.Log.LogAdd("Otwieram nową sesje Optima");
                             }
                             #endregion logowanie
-                            for (int m = i * porcja1; (m < (i + 1) * porcja1 && m < VatNag.Count); m++)
+                            for (int m = i * porcja; (m < (i + 1) * porcja && m < VatNag.Count); m++)
                             {
                                 
-                                    saveRejestrToOptima(VatNag[m], Sesja, impSesja, SessionAferEach);
+                                    saveRejestrToOptima(VatNag[m], Sesja, impSesja, SessionAfterEach);
                                 
                             }
                             // When records are not saved one by one, the whole batch is committed
                             // here in one save. A failure skips the save for that batch, and its
                             // records are not written.
-                            if (!SessionAferEach)
+                            if (!SessionAfterEach)
                             {
                                 Sesja.Save();
                             }
@@ -88,7 +87,7 @@ namespace optimaEdi
                         {
                             // In batch mode the session is dropped and the user logged out even
                             // after an error, so the next batch starts from a new login.
-                            if (porcja1 != VatNag.Count)
+                            if (porcja != VatNag.Count)
                             {
                                 Sesja = null;
                                 DokumentLibraryCore.Log.LogAdd("Wylogowanie optima");
@@ -138,15 +137,15 @@ namespace optimaEdi
             {
                 query = "exec [CDN].[SchematDekretCzworki] ";
             }
-            SqlCommand odbiorca = new SqlCommand(query, DokumentLibraryCore.Erp.remoteConn);
+            SqlCommand polecenie = new SqlCommand(query, DokumentLibraryCore.Erp.remoteConn);
             if (query.Contains("@konto"))
             {
-                SqlParameter параметр = new SqlParameter("@konto", nrKonta);
-                odbiorca.Parameters.Add(параметр);
+                SqlParameter konto = new SqlParameter("@konto", nrKonta);
+                polecenie.Parameters.Add(konto);
             }
             try
             {
-                odbiorca.ExecuteNonQuery();
+                polecenie.ExecuteNonQuery();
             }
             catch (Exception ex)
             {
@@ -160,19 +159,19 @@ namespace optimaEdi
             {
                 query = "exec [CDN].[KregiKosztowCzworki]   @OO  ";
             }
-            SqlCommand odbiorca = new SqlCommand(query, DokumentLibraryCore.Erp.remoteConn);
-            SqlParameter OOS = new SqlParameter("@OO", SqlDbType.Int);
-            OOS.Value = OkresObrach;
-            odbiorca.Parameters.Add(OOS);
+            SqlCommand polecenie = new SqlCommand(query, DokumentLibraryCore.Erp.remoteConn);
+            SqlParameter okres = new SqlParameter("@OO", SqlDbType.Int);
+            okres.Value = OkresObrach;
+            polecenie.Parameters.Add(okres);
             if (query.Contains("@konto"))
             {
-                SqlParameter параметр = new SqlParameter("@konto", nrKonta);
-                odbiorca.Parameters.Add(параметр);
+                SqlParameter konto = new SqlParameter("@konto", nrKonta);
+                polecenie.Parameters.Add(konto);
             }
 
             try
             {
-                odbiorca.ExecuteNonQuery();
+                polecenie.ExecuteNonQuery();
             }
             catch (Exception ex)
             {
@@ -190,19 +189,19 @@ namespace optimaEdi
             {
                 query = "exec [CDN].[GrupyKosztówCzworki]   @OO  ";
             }
-            SqlCommand odbiorca = new SqlCommand(query, DokumentLibraryCore.Erp.remoteConn);
-            SqlParameter OOS = new SqlParameter("@OO", SqlDbType.Int);
-            OOS.Value = OkresObrach;
-            odbiorca.Parameters.Add(OOS);
+            SqlCommand polecenie = new SqlCommand(query, DokumentLibraryCore.Erp.remoteConn);
+            SqlParameter okres = new SqlParameter("@OO", SqlDbType.Int);
+            okres.Value = OkresObrach;
+            polecenie.Parameters.Add(okres);
             if (query.Contains("@konto"))
             {
-                SqlParameter параметр = new SqlParameter("@konto", nrKonta);
-                odbiorca.Parameters.Add(параметр);
+                SqlParameter konto = new SqlParameter("@konto", nrKonta);
+                polecenie.Parameters.Add(konto);
             }
 
             try
             {
-                odbiorca.ExecuteNonQuery();
+                polecenie.ExecuteNonQuery();
             }
             catch (Exception ex)
             {
@@ -306,7 +305,7 @@ namespace optimaEdi
         /// Builds one VAT register record from a header row and its elements. Any exception is
         /// logged and that record is skipped without stopping the batch.
         /// </summary>
-        public void saveRejestrToOptima(dsKsiegowosc.VatNagRow row, AdoSession Sesja, int impSesja, bool SessionAferEach)
+        public void saveRejestrToOptima(dsKsiegowosc.VatNagRow row, AdoSession Sesja, int impSesja, bool SessionAfterEach)
         {
             try
             {
@@ -439,7 +438,7 @@ namespace optimaEdi
                
 
                 // Without per-record saving, the caller saves the whole batch.
-                if (SessionAferEach)
+                if (SessionAfterEach)
                 {
                     Sesja.Save();
                 }
@@ -537,7 +536,7 @@ namespace optimaEdi
         /// skips rows on or before the last final posting and rows already marked as failed, and
         /// saves in packets of paczka.
         /// </summary>
-        public override void saveDekToOptima(int impSesja, int paczka, bool sesjaPoKazdymZapisije, int ile, string  rodzaj, string rejestr, DateTime odDek, DateTime doDek, bool rozliczaj)
+        public override void saveDekToOptima(int impSesja, int paczka, bool sesjaPoKazdymZapisie, int ile, string  rodzaj, string rejestr, DateTime odDek, DateTime doDek, bool rozliczaj)
         {
             if (Bledne==false)
             {
@@ -553,7 +552,7 @@ namespace optimaEdi
                 {
                     ile = DekNag.Count;
                 }
-                int idiJ = 0;
+                int zapisanyId = 0;
                 int id = 0;
                 int licznikElem = 1;
                 if (paczka == 0)
@@ -600,14 +599,14 @@ namespace optimaEdi
                             }
 
 
-                            id = saveOneDekToOptima(Dekret_row, Sesja, impSesja, sesjaPoKazdymZapisije, rozliczaj);
-                            if (id == 0 && sesjaPoKazdymZapisije == false)
+                            id = saveOneDekToOptima(Dekret_row, Sesja, impSesja, sesjaPoKazdymZapisie, rozliczaj);
+                            if (id == 0 && sesjaPoKazdymZapisie == false)
                             {
                                 // The failed header took the packet's unsaved headers with its
                                 // session: their log entries are withdrawn, so the next import
                                 // takes them again.
                                 DokumentLibraryCore.Erp.Polecenie(DokumentLibraryCore.Erp.conn, "delete dbo.ImpElem where ImE_ImpId = @p0 and ImE_Id > @p1 and ImE_Stan = @p2",
-                                    impSesja, idiJ, (int)dsKsiegowosc.StanImportu.ZAIMPORTOWANY);
+                                    impSesja, zapisanyId, (int)dsKsiegowosc.StanImportu.ZAIMPORTOWANY);
                             }
                             if (ile > 0)
                             {
@@ -627,33 +626,30 @@ namespace optimaEdi
                             // reaches 50, and then after every further 50.
                             licznikElem++;
 
-                            int palec = licznikElem % paczka;
-
-
                             // A packet is also closed after the last allowed header (counter above
                             // ile) or when the user asks to stop.
-                            if ((licznikElem > ile || palec == 0) || DokumentLibrary.dsKsiegowosc.Przeriwj == true)
+                            if ((licznikElem > ile || licznikElem % paczka == 0) || DokumentLibrary.dsKsiegowosc.Przerwij == true)
                             {
 
-                                if (sesjaPoKazdymZapisije == false)
+                                if (sesjaPoKazdymZapisie == false)
                                 {
                                     DokumentLibraryCore.Log.LogAdd("Zapisuje sesje zawierającą paczkę dokumentów");
 
                                     try
                                     {
                                         Sesja.Save();
-                                        // idiJ remembers the last log id that was committed, so a
+                                        // zapisanyId remembers the last log id that was committed, so a
                                         // failed save can undo only the log rows written since.
-                                        idiJ = id;
+                                        zapisanyId = id;
                                     }
                                     catch (Exception ex)
                                     {
-                                        DokumentLibraryCore.Log.LogAdd("Wycofuje informacje z loga o imporcie dla sesji:" + impSesja.ToString() + " rekordy od " + (idiJ + 1).ToString() + " do " + id.ToString());
-                                        // Removes the import log rows (ImE_Id in the range idiJ+1
+                                        DokumentLibraryCore.Log.LogAdd("Wycofuje informacje z loga o imporcie dla sesji:" + impSesja.ToString() + " rekordy od " + (zapisanyId + 1).ToString() + " do " + id.ToString());
+                                        // Removes the import log rows (ImE_Id in the range zapisanyId+1
                                         // to id) for documents that the failed save did not store.
-                                        string zestawieniejukRem = "delete [dbo].[ImpElem] where [ImE_ImpId] = " + impSesja.ToString() + " and ImE_Id >" + idiJ.ToString() + " and  ImE_Id<=" + id.ToString();
-                                        SqlCommand quiwom = new SqlCommand(zestawieniejukRem, DokumentLibraryCore.Erp.conn);
-                                        quiwom.ExecuteScalar();
+                                        string zapytanie = "delete [dbo].[ImpElem] where [ImE_ImpId] = " + impSesja.ToString() + " and ImE_Id >" + zapisanyId.ToString() + " and  ImE_Id<=" + id.ToString();
+                                        SqlCommand polecenie = new SqlCommand(zapytanie, DokumentLibraryCore.Erp.conn);
+                                        polecenie.ExecuteScalar();
 
                                     }
                                     try
@@ -675,7 +671,7 @@ namespace optimaEdi
 
                             // Stops after ile headers, on a stop request, or, when a limit is set,
                             // at the first header that failed (id 0).
-                            if (DokumentLibrary.dsKsiegowosc.Przeriwj || licznikElem > ile || (ile > 0 && id == 0))
+                            if (DokumentLibrary.dsKsiegowosc.Przerwij || licznikElem > ile || (ile > 0 && id == 0))
                             {
                                 break;
                             }
@@ -706,10 +702,10 @@ namespace optimaEdi
             {
                 Sesja = Program.ERP.Login.CreateSession();
             }
-            CDNKH.Dekrety dwrr = (CDNKH.Dekrety)Sesja.CreateObject("CDN.Dekrety");
+            CDNKH.Dekrety dekrety = (CDNKH.Dekrety)Sesja.CreateObject("CDN.Dekrety");
             // Only journal entries still in the buffer (Bufor = 1) are deleted. A posted entry
             // stays, even though its log entry is withdrawn afterwards.
-            dwrr.Delete("DeN_DeNId =" + Id.ToString() + " and DeN_Bufor = 1");
+            dekrety.Delete("DeN_DeNId =" + Id.ToString() + " and DeN_Bufor = 1");
             try
             {
                 Sesja.Save();
@@ -734,8 +730,6 @@ namespace optimaEdi
 
             try
             {
-                dsKsiegowosc.DekElemRow[] dekrety_elem = (dsKsiegowosc.DekElemRow[])DekElem.Select("DeE_DeNId =" + row.DeN_DeNId.ToString());
-                int licznikelem = dekrety_elem.Length;
                 // A header without elements is not sent to Optima. It only gets a log entry with
                 // Optima id 0.
                 if (DekElem.Select("DeE_DeNId =" + row.DeN_DeNId.ToString()).Length == 0)
@@ -756,16 +750,16 @@ namespace optimaEdi
 
                     int okresObrach = row.DeN_OObId;
 
-                    CDNKH.Dekrety dwr = (CDNKH.Dekrety)Sesja.CreateObject("CDN.Dekrety");
+                    CDNKH.Dekrety dekrety = (CDNKH.Dekrety)Sesja.CreateObject("CDN.Dekrety");
 
-                    CDNKH.IDekret dekret = (CDNKH.IDekret)dwr.AddNew();
+                    CDNKH.IDekret dekret = (CDNKH.IDekret)dekrety.AddNew();
 
                     CDNBase.ICollection dziennikiOpt = (CDNBase.ICollection)Sesja.CreateObject("CDN.Dzienniki");
-                    string dzienn = getMapDziennik(row.DeN_Dziennik, DokumentLibrary.dsKsiegowosc.RodzajImportu.DEKRET);
+                    string symbolDziennika = getMapDziennik(row.DeN_Dziennik, DokumentLibrary.dsKsiegowosc.RodzajImportu.DEKRET);
 
                     // The journal symbol is mapped first and then looked up within the row's
                     // accounting period.
-                    CDNDave.IDziennik dziennik = (CDNDave.IDziennik)dziennikiOpt["Dzi_Symbol = '" + dzienn.Replace("'", "''") + "' AND Dzi_OObID=" + okresObrach + "" ];
+                    CDNDave.IDziennik dziennik = (CDNDave.IDziennik)dziennikiOpt["Dzi_Symbol = '" + symbolDziennika.Replace("'", "''") + "' AND Dzi_OObID=" + okresObrach + "" ];
                     dekret.DziID = dziennik.ID;
                     dekret.DataDok = row.DeN_DataDok;
                     dekret.DataOpe = row.DeN_DataOpe;
@@ -867,21 +861,18 @@ namespace optimaEdi
                                 if ((elemR.DeE_Waluta == "" || elemR.DeE_Waluta == "PLN") && elemR.DeE_Rozrachunki != 0)
                                 {
                                   
-                                    string zapytanie15 = "select KRo_Waluta from CDN.KsiRozrachunki where KRo_KRoId =" + elemR.DeE_Rozrachunki.ToString();
-                                    SqlCommand wej = new SqlCommand(zapytanie15, DokumentLibraryCore.Erp.conn);
-                                    object id = wej.ExecuteScalar();
-                                    elemR.DeE_Waluta= id.ToString();
+                                    string zapytanie = "select KRo_Waluta from CDN.KsiRozrachunki where KRo_KRoId =" + elemR.DeE_Rozrachunki.ToString();
+                                    SqlCommand polecenie = new SqlCommand(zapytanie, DokumentLibraryCore.Erp.conn);
+                                    object symbolWaluty = polecenie.ExecuteScalar();
+                                    elemR.DeE_Waluta= symbolWaluty.ToString();
                                 }
 
                                 CDNHeal.Waluta waluta = (CDNHeal.Waluta)Waluty["WNa_Symbol='" + elemR.DeE_Waluta.Replace("'", "''") + "'"];
                                 dekElem.Waluta = waluta;
-                                double kurs = (double)elemR.DeE_KursWal;
-                                int przelicznik = 1;
-
-                                dekElem.KursL = kurs;
+                                dekElem.KursL = (double)elemR.DeE_KursWal;
                                 // The rate is applied per 1 unit. For example, KursWal 4.30 gives
                                 // KursL 4.30 and KursM 1.
-                                dekElem.KursM = przelicznik;
+                                dekElem.KursM = 1;
                                 dekElem.KwotaWal = elemR.DeE_KwotaWal;
                                 dekElem.Kwota = elemR.DeE_Kwota;
                             }
