@@ -27,7 +27,7 @@ namespace DokumentLibraryCore
         public virtual dsSchematyImportu.ImportResoult saveCashToERP(CashOperationsRow row, dsSchematyImportu.ImportSchematRow schemat) => null;
 
         /// <summary>Fills Elementy and Platnosci with the lines and payments of the given header.</summary>
-        public void GetNaglowekIngfo(NaglowkiRow row)
+        public void GetNaglowekInfo(NaglowkiRow row)
         {
             Elementy.Clear();
             Platnosci.Clear();

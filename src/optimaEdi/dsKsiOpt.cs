@@ -29,7 +29,7 @@ namespace optimaEdi
 
                 Log.LogAdd("Dodaje zapis w rejestrze w Optimie :" + row.VaN_Dokument);
 
-                base.GetNaglowekIngfo(row);
+                base.GetNaglowekInfo(row);
 
                 IKontrahent newKontrahent = null;
 
@@ -40,8 +40,8 @@ namespace optimaEdi
                 CDNBase.ICollection walutyCollection = (CDNBase.ICollection)Sesja.CreateObject("CDN.Waluty");
                 CDNBase.ICollection rejestryVATCollection = (CDNBase.ICollection)Sesja.CreateObject("CDN.RejestryVAT");
 
-                CDNRVAT.VAT newKh = (CDNRVAT.VAT)rejestryVATCollection.AddNew();
-                newKh.Typ = row.VaN_Typ;
+                CDNRVAT.VAT newRejestr = (CDNRVAT.VAT)rejestryVATCollection.AddNew();
+                newRejestr.Typ = row.VaN_Typ;
 
                 System.Console.WriteLine("Typ ustawiony");
 
@@ -75,13 +75,13 @@ namespace optimaEdi
                         System.Console.WriteLine("Szukam Duplikatów.2 " + res.ToString());
 
 
-                        int pos = int.Parse(res.ToString());
+                        int duplikaty = int.Parse(res.ToString());
 
 
                         // A record with the same contractor and document number already exists.
                         // The session is dropped and -10 with "duplikat" is returned, so nothing
                         // is saved for this row.
-                        if (pos>0)
+                        if (duplikaty>0)
                         {
                             // Besides disposing the session, a full collection and wait for
                             // finalizers are forced here so the COM objects held through it are
@@ -102,12 +102,12 @@ namespace optimaEdi
 
 
 
-                newKh.Podmiot = (CDNHeal.IPodmiot)newKontrahent;
-                newKh.Rejestr = row.VaN_Rejestr;
+                newRejestr.Podmiot = (CDNHeal.IPodmiot)newKontrahent;
+                newRejestr.Rejestr = row.VaN_Rejestr;
 
 
 
-                System.Console.WriteLine("Rejestr ustawiony: " + newKh.Rejestr + " kontrahent: " + newKontrahent?.Nazwa1);
+                System.Console.WriteLine("Rejestr ustawiony: " + newRejestr.Rejestr + " kontrahent: " + newKontrahent?.Nazwa1);
 
                 DateTime deklDate = DateTime.MinValue;
                 if (row.VaN_DeklRokMies != 0)
@@ -123,55 +123,55 @@ namespace optimaEdi
                     deklDate = new DateTime(year, month, 1).AddMonths(1).AddDays(-1);
                 }
                 
-                newKh.DataWys = row.VaN_DataWys;
+                newRejestr.DataWys = row.VaN_DataWys;
                 
                 try
                 {
 
-                    newKh.DataZap = row.VaN_DataZap;
+                    newRejestr.DataZap = row.VaN_DataZap;
                 }
                 catch (Exception) { }
-                newKh.DataOpe = row.VaN_DataOpe;
+                newRejestr.DataOpe = row.VaN_DataOpe;
                 // The right-to-deduct date, the tax-obligation date and the declaration month are
                 // only set when a declaration period came with the row; otherwise the values
                 // already held by the record are left in place.
                 if (deklDate != DateTime.MinValue)
                 {
-                    newKh.DataPrawaOdliczenia = deklDate;
-                    newKh.DataObowiazkuPodatkowego = deklDate;
-                    newKh.DeklRokMies = row.VaN_DeklRokMies;
+                    newRejestr.DataPrawaOdliczenia = deklDate;
+                    newRejestr.DataObowiazkuPodatkowego = deklDate;
+                    newRejestr.DeklRokMies = row.VaN_DeklRokMies;
                 }
 
 
 
 
                 
-                newKh.DataWys = row.VaN_DataWys;
+                newRejestr.DataWys = row.VaN_DataWys;
                 if (row.VaN_Dokument.Trim() != "")
                 {
-                    newKh.Dokument = row.VaN_Dokument;
+                    newRejestr.Dokument = row.VaN_Dokument;
                     
                 }
                 else if (row.VaN_Dokument.Trim() != "")
                 {
-                    newKh.IdentKsieg = row.VaN_Dokument + "/" + row.VaN_Rejestr;
+                    newRejestr.IdentKsieg = row.VaN_Dokument + "/" + row.VaN_Rejestr;
                     
                 }
 
                 System.Console.WriteLine("IdentKsieg ustawiony");
 
                 
-                newKh.RozliczacVAT = row.VaN_RozliczacVat7;
-                newKh.RozliczacVATUE = row.VaN_RozliczacVatUE;
-                newKh.Finalny = row.VaN_Finalny;
-                newKh.Export = row.VaN_Export;
-                newKh.Detal = row.VaN_Detal;                
-                newKh.KategoriaOpis = row.VaN_Kategoria;
-                newKh.Korekta = row.VaN_Korekta;
+                newRejestr.RozliczacVAT = row.VaN_RozliczacVat7;
+                newRejestr.RozliczacVATUE = row.VaN_RozliczacVatUE;
+                newRejestr.Finalny = row.VaN_Finalny;
+                newRejestr.Export = row.VaN_Export;
+                newRejestr.Detal = row.VaN_Detal;                
+                newRejestr.KategoriaOpis = row.VaN_Kategoria;
+                newRejestr.Korekta = row.VaN_Korekta;
 
                 
-                newKh.KorektaDo = row.VaN_KorektaDo;
-                newKh.KorektaVAT = row.VaN_KorektaVAT;
+                newRejestr.KorektaDo = row.VaN_KorektaDo;
+                newRejestr.KorektaVAT = row.VaN_KorektaVAT;
 
                 //waluta
                 if (!string.IsNullOrEmpty(row.VaN_Waluta))
@@ -181,7 +181,7 @@ namespace optimaEdi
                         // Currency is looked up by symbol, with single quotes doubled for the
                         // filter string. If the symbol is unknown the lookup error is swallowed
                         // and the default currency stays.
-                        newKh.Waluta = (CDNHeal.Waluta)walutyCollection["WNa_Symbol='" + row.VaN_Waluta.Replace("'", "''") + "'"];
+                        newRejestr.Waluta = (CDNHeal.Waluta)walutyCollection["WNa_Symbol='" + row.VaN_Waluta.Replace("'", "''") + "'"];
 
                     }
                     catch { }
@@ -196,9 +196,9 @@ namespace optimaEdi
                     OP_KASBOLib.FormaPlatnosci wybranaFormaPlatnosci = (OP_KASBOLib.FormaPlatnosci)formyPlatnosciCollection["FPl_Nazwa = '" + base.Platnosci[0].Sposob.Replace("'", "''") + "'"];
                     if (wybranaFormaPlatnosci != null)
                     {
-                        newKh.FormaPlatnosci = wybranaFormaPlatnosci;
+                        newRejestr.FormaPlatnosci = wybranaFormaPlatnosci;
                     }
-                    newKh.Termin = base.Platnosci[0].Termin;
+                    newRejestr.Termin = base.Platnosci[0].Termin;
 
 
                 }
@@ -209,7 +209,7 @@ namespace optimaEdi
                     foreach (dsKsi.ElementyRow elemR in Elementy)
                     {
                         Log.LogAdd("Dodaje element Stawka:" + elemR.VaT_Stawka + " kwota " + elemR.VaT_Netto + ",dok :" + elemR.VaT_KatOpis);
-                        DodajElementyDoRejestru(newKh, elemR);
+                        DodajElementyDoRejestru(newRejestr, elemR);
                     }
 
                     Log.LogAdd("Zapisuje dokument rejestru VAT " + row.VaN_Dokument);
@@ -217,16 +217,16 @@ namespace optimaEdi
                     try
                     {
 
-                        newKh.DataZap = row.VaN_DataZap;
+                        newRejestr.DataZap = row.VaN_DataZap;
                     }
                     catch { }
-                    newKh.DataOpe = row.VaN_DataOpe;
-                    newKh.DataWys = row.VaN_DataWys;
+                    newRejestr.DataOpe = row.VaN_DataOpe;
+                    newRejestr.DataWys = row.VaN_DataWys;
                     if (deklDate != DateTime.MinValue)
                     {
-                        newKh.DataPrawaOdliczenia = deklDate;
-                        newKh.DataObowiazkuPodatkowego = deklDate;
-                        newKh.DeklRokMies = row.VaN_DeklRokMies;
+                        newRejestr.DataPrawaOdliczenia = deklDate;
+                        newRejestr.DataObowiazkuPodatkowego = deklDate;
+                        newRejestr.DeklRokMies = row.VaN_DeklRokMies;
                     }
 
                     System.Console.WriteLine("DataZap ustawiona");
@@ -238,18 +238,18 @@ namespace optimaEdi
                         OP_KASBOLib.FormaPlatnosci wybranaFormaPlatnosci = (OP_KASBOLib.FormaPlatnosci)formyPlatnosciCollection["FPl_Nazwa = '" + base.Platnosci[0].Sposob.Replace("'", "''") + "'"];
                         if (wybranaFormaPlatnosci != null)
                         {
-                            newKh.FormaPlatnosci = wybranaFormaPlatnosci;
+                            newRejestr.FormaPlatnosci = wybranaFormaPlatnosci;
                         }
-                        newKh.Termin = base.Platnosci[0].Termin;
+                        newRejestr.Termin = base.Platnosci[0].Termin;
 
 
                     }
 
                     Sesja.Save();
 
-                    newID = newKh.ID;
+                    newID = newRejestr.ID;
 
-                    newNumer = newKh.NumerPelny;
+                    newNumer = newRejestr.NumerPelny;
 
                     Log.LogAdd("Dodaje informacje do Loga importu " + row.VaN_Dokument);
 
@@ -352,7 +352,7 @@ namespace optimaEdi
         public IKontrahent getKnt(CDNBase.AdoSession Sesja, NaglowkiRow row)
         {
 
-            IKontrahent newKontrahent1 = null;
+            IKontrahent newKontrahent = null;
 
             CDNBase.ICollection KntColl = (CDNBase.ICollection)Sesja.CreateObject("CDN.Kontrahenci");
 
@@ -360,10 +360,10 @@ namespace optimaEdi
             // as no tax number.
             string kntNip = row.VaN_KntNipE.Replace("-", "");
 
-            if (newKontrahent1 == null && kntNip != "")
+            if (newKontrahent == null && kntNip != "")
             {
      
-                if (newKontrahent1 == null)
+                if (newKontrahent == null)
                 {
 
                     int index = row.VaN_KntNipE.IndexOfAny(new char[] { '0', '1', '2', '3', '4', '5', '6', '7', '8', '9', '0' }, 0);
@@ -387,7 +387,7 @@ namespace optimaEdi
                             Log.LogAdd("Szukam Kontrahenta  po NIP: " + nip);
                             // Inactive contractors are left out, so a match that has been
                             // deactivated leads to a new contractor being created.
-                            newKontrahent1 = (IKontrahent)KntColl["(Knt_NIP= '" + nip.Replace("'", "''") + "' OR Knt_NipE= '" + nip.Replace("'", "''") + "') and Knt_Nieaktywny = 0 "];
+                            newKontrahent = (IKontrahent)KntColl["(Knt_NIP= '" + nip.Replace("'", "''") + "' OR Knt_NipE= '" + nip.Replace("'", "''") + "') and Knt_Nieaktywny = 0 "];
                         }
                         catch(Exception)
                         {
@@ -401,12 +401,12 @@ namespace optimaEdi
 
                     // The second lookup uses the contractor code, matched against the tax number
                     // exactly as given, with dashes kept.
-                    if (newKontrahent1 == null && row.VaN_KntNipE.Trim().Length > 1)
+                    if (newKontrahent == null && row.VaN_KntNipE.Trim().Length > 1)
                     {
                         try
                         {
                             Log.LogAdd("Szukam Kontrahenta  po Nipie: " + row.VaN_KntNipE);
-                            newKontrahent1 = (IKontrahent)KntColl["Knt_Kod= '" + row.VaN_KntNipE.Replace("'", "''") + "'"];
+                            newKontrahent = (IKontrahent)KntColl["Knt_Kod= '" + row.VaN_KntNipE.Replace("'", "''") + "'"];
                         }
                         catch (Exception)
                         {
@@ -415,21 +415,21 @@ namespace optimaEdi
                     }
 
 
-                    if (newKontrahent1 == null)
+                    if (newKontrahent == null)
                     {
                         if (row.VaN_KntNipE.Trim().Length > 0)
                         {
-                            newKontrahent1 = (IKontrahent)KntColl.AddNew();
+                            newKontrahent = (IKontrahent)KntColl.AddNew();
                             Log.LogAdd("Dodaje Kontrahenta " + row.VaN_KntNipE);
                            
-                            CDNHeal.IAdres knta = newKontrahent1.Adres;
-                            CDNHeal.INumerNIP nip1 = newKontrahent1.NumerNIP;
+                            CDNHeal.IAdres adres = newKontrahent.Adres;
+                            CDNHeal.INumerNIP numerNIP = newKontrahent.NumerNIP;
 
-                            GetAdres(ref knta, row);
+                            GetAdres(ref adres, row);
 
                             try
                             {
-                                nip1.UstawNIP(kodKraju, nip, 1);
+                                numerNIP.UstawNIP(kodKraju, nip, 1);
                             }
                             catch (Exception)
                             {
@@ -437,23 +437,23 @@ namespace optimaEdi
 
                             if (row.VaN_KntNipE != "")
                             {
-                                newKontrahent1.Akronim = row.VaN_KntNipE;
+                                newKontrahent.Akronim = row.VaN_KntNipE;
                             }
                             else
                             {
                                 // This branch is only reached when the tax number is not empty
                                 // after trimming, so it runs only for a number made of whitespace.
-                                newKontrahent1.Akronim = row.VaN_PodID.ToString().PadLeft(5,'0');
+                                newKontrahent.Akronim = row.VaN_PodID.ToString().PadLeft(5,'0');
                             }
 
-                            newKontrahent1.Nazwa1 = row.VaN_KntNazwa1;
-                            newKontrahent1.Nazwa2 = row.VaN_KntNazwa2;
-                            string np = newKontrahent1.NazwaPelna;
+                            newKontrahent.Nazwa1 = row.VaN_KntNazwa1;
+                            newKontrahent.Nazwa2 = row.VaN_KntNazwa2;
+                            string nazwaPelna = newKontrahent.NazwaPelna;
                             string formaPlatnosci = "przelew";
                             CDNBase.ICollection formyPlatnosciCollection = (CDNBase.ICollection)Sesja.CreateObject("CDN.FormyPlatnosci");
                             OP_KASBOLib.FormaPlatnosci wybranaFormaPlatnosci = (OP_KASBOLib.FormaPlatnosci)formyPlatnosciCollection["FPl_Nazwa = '" + formaPlatnosci + "'"];
 
-                            newKontrahent1.FormaPlatnosci = wybranaFormaPlatnosci;
+                            newKontrahent.FormaPlatnosci = wybranaFormaPlatnosci;
 
                             // A failed save of the new contractor fails the record, so no record is
                             // booked to an unsaved contractor.
@@ -472,7 +472,7 @@ namespace optimaEdi
                 }
             }
 
-            return newKontrahent1;
+            return newKontrahent;
         }
 
 
@@ -520,11 +520,11 @@ namespace optimaEdi
                     Erp.ERP.LogIn();
                     Sesja = Program.ERP.Login.CreateSession();
                 }
-                OP_KASBOLib.ZapisyKB ZapisyKB1 = (OP_KASBOLib.ZapisyKB)Sesja.CreateObject("CDN.ZapisyKB");
-                OP_KASBOLib.RaportyKB RaportyKB1 = (OP_KASBOLib.RaportyKB)Sesja.CreateObject("CDN.RaportyKB");
+                OP_KASBOLib.ZapisyKB zapisy = (OP_KASBOLib.ZapisyKB)Sesja.CreateObject("CDN.ZapisyKB");
+                OP_KASBOLib.RaportyKB raporty = (OP_KASBOLib.RaportyKB)Sesja.CreateObject("CDN.RaportyKB");
 
                 OP_KASBOLib.IZapisKB newKP =
-                       (OP_KASBOLib.IZapisKB)ZapisyKB1.AddNew();
+                       (OP_KASBOLib.IZapisKB)zapisy.AddNew();
 
                 OP_KASBOLib.IRachunek rachunek =
                       (OP_KASBOLib.IRachunek)Sesja.CreateObject("CDN.Rachunki", "BRa_Symbol = '" + row.CashRegistryCode.Replace("'", "''") + "'");
@@ -556,16 +556,16 @@ namespace optimaEdi
                     System.Data.SqlClient.SqlCommand command =
                     new System.Data.SqlClient.SqlCommand(sql, Erp.conn);
 
-                    System.Data.SqlClient.SqlParameter param = new System.Data.SqlClient.SqlParameter("@DateFrom", System.Data.SqlDbType.DateTime);
-                    param.Value = row.Date;
-                    command.Parameters.Add(param);
+                    System.Data.SqlClient.SqlParameter dataOd = new System.Data.SqlClient.SqlParameter("@DateFrom", System.Data.SqlDbType.DateTime);
+                    dataOd.Value = row.Date;
+                    command.Parameters.Add(dataOd);
 
-                    System.Data.SqlClient.SqlParameter param1 = new System.Data.SqlClient.SqlParameter("@DateTo", System.Data.SqlDbType.DateTime);
-                    param1.Value = row.Date;
-                    command.Parameters.Add(param1);
+                    System.Data.SqlClient.SqlParameter dataDo = new System.Data.SqlClient.SqlParameter("@DateTo", System.Data.SqlDbType.DateTime);
+                    dataDo.Value = row.Date;
+                    command.Parameters.Add(dataDo);
 
-                    System.Data.SqlClient.SqlParameter param2 = new System.Data.SqlClient.SqlParameter("@Symbol", row.CashRegistryCode);
-                    command.Parameters.Add(param2);                                        
+                    System.Data.SqlClient.SqlParameter symbol = new System.Data.SqlClient.SqlParameter("@Symbol", row.CashRegistryCode);
+                    command.Parameters.Add(symbol);                                        
 
                     try
                     {
@@ -592,7 +592,7 @@ namespace optimaEdi
                 }
                 else
                 {
-                    raport = (OP_KASBOLib.RaportKB)RaportyKB1.AddNew();
+                    raport = (OP_KASBOLib.RaportKB)raporty.AddNew();
                     raport.Rachunek = (OP_KASBOLib.Rachunek)rachunek;
                     raport.DataOtw = row.Date;
                     raport.DataZam = row.Date;
@@ -619,8 +619,8 @@ namespace optimaEdi
                 {
                     try
                     {
-                        CDNHeal.Kontrahenci ktnZbior = (CDNHeal.Kontrahenci)Sesja.CreateObject("CDN.Kontrahenci");
-                        CDNHeal.IKontrahent knt = (CDNHeal.IKontrahent)ktnZbior["Knt_Kod='" + row.CustCode.Replace("'", "''") + "'"];
+                        CDNHeal.Kontrahenci kontrahenci = (CDNHeal.Kontrahenci)Sesja.CreateObject("CDN.Kontrahenci");
+                        CDNHeal.IKontrahent knt = (CDNHeal.IKontrahent)kontrahenci["Knt_Kod='" + row.CustCode.Replace("'", "''") + "'"];
                         newKP.Podmiot = (CDNHeal.IPodmiot)knt;
                     }
                     catch (Exception)
