@@ -51,7 +51,7 @@ namespace optimaEdi
                 }
                 if (cPrac != null)
                 {
-                    bool flaga = false;
+                    bool znalezionoUmowe = false;
                     foreach (Umowa u in cPrac.Umowy)
                     {
 
@@ -68,7 +68,7 @@ namespace optimaEdi
                         // 3000 with Kwota 250 becomes 3250, and running the same file twice adds
                         // 500.
                         u.Brutto = oldvalue + r.Kwota;
-                        flaga = true;
+                        znalezionoUmowe = true;
 
                         try
                         {
@@ -89,7 +89,7 @@ namespace optimaEdi
 
                     }
                     // Niestety nie została zapisana wartość kwoty
-                    if (!flaga)
+                    if (!znalezionoUmowe)
                     {
                         r.Info = "Nie znaleziono umowy";
                     }
@@ -134,18 +134,17 @@ namespace optimaEdi
                 }
                 if (cPrac != null)
                 {
-                    bool flaga = false;
+                    bool znalezionoListe = false;
                     foreach (Wyplata wpl in cPrac.Wyplaty)
                     {
-                        int pierwszyId = wpl.ListaPlac.ID;
-                        if (pierwszyId != LpId) { continue; }
-                        flaga = true;
-                        bool f2 = false;
+                        if (wpl.ListaPlac.ID != LpId) { continue; }
+                        znalezionoListe = true;
+                        bool znalezionoElement = false;
                         foreach (WypElement we in wpl.Elementy)
                         {
                             if (we.Typ.ID == DodatekId) // znaleziono dodatek
                             {
-                                f2 = true;
+                                znalezionoElement = true;
 
                                 r.WartoscPoprzenia = we.Wartosc;
                                 // On a payslip the component value is replaced with Kwota, unlike
@@ -173,7 +172,7 @@ namespace optimaEdi
                             }
 
                         }
-                        if (!f2)
+                        if (!znalezionoElement)
                         {
                             r.Info = "Nie znaleziono elementu";
                         }
@@ -181,7 +180,7 @@ namespace optimaEdi
                         // later payslips on the same list are skipped.
                         break;
                     }
-                    if (!flaga)
+                    if (!znalezionoListe)
                     {
                         r.Info = "Nie znaleziono Listy Płac na pracowiku";
                     }
@@ -241,7 +240,7 @@ namespace optimaEdi
                 }
 
 
-                bool flaga = false;
+                bool znalezionoUmowe = false;
                 foreach (Umowa u in cPrac.Umowy)
                 {
 
@@ -251,7 +250,7 @@ namespace optimaEdi
                     pr.WartoscPoprzenia = oldvalue;
 
                     u.Brutto = oldvalue + pr.Kwota;
-                    flaga = true;
+                    znalezionoUmowe = true;
 
                     try
                     {
@@ -278,7 +277,7 @@ namespace optimaEdi
 
                 }
                 // Niestety nie została zapisana wartość kwoty
-                if (!flaga)
+                if (!znalezionoUmowe)
                 {
                     pr.Info = "Nie znaleziono umowy";
                 }
@@ -330,14 +329,14 @@ namespace optimaEdi
                 pr.Rok += 1;
             }
             Wyplata wypl = null;
-            Wyplaty wplac = (Wyplaty)Sesja.CreateObject("CDNWyplaty.Wyplaty", null);
+            Wyplaty wyplaty = (Wyplaty)Sesja.CreateObject("CDNWyplaty.Wyplaty", null);
 
             try
             {
                 // The payslip is looked up for the employee found, also when found by code. A
                 // failed lookup is swallowed and leaves wypl null, which reports as no payroll list
                 // found.
-                wypl = (Wyplata)wplac["WPL_PraId=" + (cPrac != null ? cPrac.ID : pr.PracId) + " and WPL_Miesiac=" + pr.Miesiac + " and WPL_Rok=" + pr.Rok];
+                wypl = (Wyplata)wyplaty["WPL_PraId=" + (cPrac != null ? cPrac.ID : pr.PracId) + " and WPL_Miesiac=" + pr.Miesiac + " and WPL_Rok=" + pr.Rok];
             }
             catch (Exception)
             {
@@ -351,19 +350,19 @@ namespace optimaEdi
                      pr.PracKod = cPrac.Kod;
                  }
 
-                bool fwyp = false;
+                bool znalezionoWyplate = false;
                 
                 if (wypl != null)
                 {
-                     fwyp = true;
+                     znalezionoWyplate = true;
 
-                    bool flaga = false;
+                    bool znalezionoElement = false;
                     foreach (WypElement we in wypl.Elementy)
                     {
 
                         if (we.Typ.ID == elementId)
                         {
-                            flaga = true;
+                            znalezionoElement = true;
 
                             pr.WartoscPoprzenia = we.Wartosc;
                             we.Wartosc = pr.Kwota;
@@ -393,14 +392,13 @@ namespace optimaEdi
                         }
 
                     }
-                    if (!flaga)
+                    if (!znalezionoElement)
                     {
                         pr.Info = "Nie znaleziono elementu";
                     }
                 }
-                // fwyp is false only when no payslip was found for the shifted month, which is
-                // reported as a missing payroll list.
-                if (!fwyp)
+                // No payslip found for the shifted month is reported as a missing payroll list.
+                if (!znalezionoWyplate)
                 {
                     pr.Info = "Nie znaleziono Listy Płac na pracowiku";
                 }
