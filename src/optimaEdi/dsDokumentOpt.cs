@@ -34,17 +34,17 @@ namespace optimaEdi
         /// </summary>
         protected static void DodanieTowaru(CDNBase.AdoSession Sesja)
         {
-            CDNTwrb1.Towary ak = (CDNTwrb1.Towary)Sesja.CreateObject("CDN.Towary", null);
-            CDNTwrb1.ITowar a = (CDNTwrb1.ITowar)ak.AddNew(null);
-            a.Nazwa = "Nowy towar dodany z C#";
-            String s = a.Nazwa1;
-            a.Kod = "NOWY_C#";
+            CDNTwrb1.Towary towary = (CDNTwrb1.Towary)Sesja.CreateObject("CDN.Towary", null);
+            CDNTwrb1.ITowar towar = (CDNTwrb1.ITowar)towary.AddNew(null);
+            towar.Nazwa = "Nowy towar dodany z C#";
+            String s = towar.Nazwa1;
+            towar.Kod = "NOWY_C#";
 
-            a.Stawka = 22.00m;
-            a.StawkaVat = "22.00";
-            a.StawkaVatZak = "22.00";
-            a.StawkaZak = 22.00m;
-            a.JM = "SZT";
+            towar.Stawka = 22.00m;
+            towar.StawkaVat = "22.00";
+            towar.StawkaVatZak = "22.00";
+            towar.StawkaZak = 22.00m;
+            towar.JM = "SZT";
 
             Sesja.Save();
             Console.WriteLine("Towar dodany: " + s);
@@ -68,8 +68,7 @@ namespace optimaEdi
         #region ImporZODBC
         public override dsDokument getNewDoc()
         {
-            dsDokumentOpt noweDane = new dsDokumentOpt();
-            return noweDane;
+            return new dsDokumentOpt();
         }
         #endregion
 
@@ -183,8 +182,7 @@ namespace optimaEdi
                 {
                     Program.ERP.LogIn();
                 }
-             CDNBase.AdoSession Sesja = null;
-             Sesja = Program.ERP.Login.CreateSession();
+             CDNBase.AdoSession Sesja = Program.ERP.Login.CreateSession();
             
             // pobranie nagłówka z zamówieniem
             KorektaZamowienia.Clear();
@@ -311,9 +309,9 @@ namespace optimaEdi
                         // tworzenie korekty
                         try
                         {
-                            CDNHlmn.DokumentyHaMag FaKOr = (CDNHlmn.DokumentyHaMag)Sesja.CreateObject("CDN.DokumentyHaMag", null);
+                            CDNHlmn.DokumentyHaMag dokumenty = (CDNHlmn.DokumentyHaMag)Sesja.CreateObject("CDN.DokumentyHaMag", null);
                             // tworze nowy dokument
-                            CDNHlmn.IDokumentHaMag Dokument = (CDNHlmn.IDokumentHaMag)FaKOr.AddNew(null);
+                            CDNHlmn.IDokumentHaMag Dokument = (CDNHlmn.IDokumentHaMag)dokumenty.AddNew(null);
                             int Korekta = 1;
                             int tdo_faktura = (int)OP_KASBOLib.OP_KASBO_TYP.OP_KASBO_FAKTURA_SPRZEDAZY;
 
@@ -339,9 +337,9 @@ namespace optimaEdi
                             }
                             Dokument.KategoriaOpis = "Wygenerowany dla :" + KorektaZamowienia[0].TrN_NumerPelny;
 
-                            List<int> lpDoSkasowania = new List<int>();
+                            List<int> lpSkorygowane = new List<int>();
 
-                            string KmArray = " INSERT INTO [CDN].[KorektyZamowien]  ([Kzm_TrNId],[Kzm_TrEId],[Kzm_KorId],[Kzm_KorEId],[Kzm_Ilosc]) VALUES ";
+                            string insertKorekty = " INSERT INTO [CDN].[KorektyZamowien]  ([Kzm_TrNId],[Kzm_TrEId],[Kzm_KorId],[Kzm_KorEId],[Kzm_Ilosc]) VALUES ";
                             bool pierwszyGrupy = true;
 
 
@@ -391,31 +389,30 @@ namespace optimaEdi
                                         }
                                         else
                                         {
-                                            KmArray += ",";
+                                            insertKorekty += ",";
                                         }
                                         // FakturaID is a placeholder for the new document's ID,
                                         // which exists only after Save; the nested select finds
                                         // the saved line by its Lp. The decimal comma is replaced
                                         // by a dot so the number is valid SQL under a locale that
                                         // formats decimals with commas.
-                                        KmArray = KmArray + "( " + zamRow[0].TrN_TrNId.ToString() + ", " + zamRow[0].TrE_TrEId.ToString() + ", FakturaID , (select TrE_TrEId from CDN.TraElem where TrE_TrNId= FakturaID and TrE_Lp =" + element.Lp.ToString() + ") ," + ilosc.ToString().Replace(",", ".") + ")";
-                                        lpDoSkasowania.Add(element.Lp);
+                                        insertKorekty = insertKorekty + "( " + zamRow[0].TrN_TrNId.ToString() + ", " + zamRow[0].TrE_TrEId.ToString() + ", FakturaID , (select TrE_TrEId from CDN.TraElem where TrE_TrNId= FakturaID and TrE_Lp =" + element.Lp.ToString() + ") ," + ilosc.ToString().Replace(",", ".") + ")";
+                                        lpSkorygowane.Add(element.Lp);
                                     }
                                 }
                             }
 
-                            if (lpDoSkasowania.Count > 0)
+                            if (lpSkorygowane.Count > 0)
                             {
                                 Log.LogAdd("Usuwam pozycje nie korygowane");
                                 // Lines are removed backwards so deleting one does not shift the
                                 // indices still to be visited; only lines not listed in
-                                // lpDoSkasowania (despite its name, the corrected ones) are
-                                // deleted.
+                                // lpSkorygowane are deleted.
                                 for (int i = Dokument.Elementy.Count - 1; i >= 0; i--)
                                 {
                                     IElementHaMag element = (IElementHaMag)Dokument.Elementy[i];
 
-                                    if (!lpDoSkasowania.Contains(element.Lp))
+                                    if (!lpSkorygowane.Contains(element.Lp))
                                     {
                                         Dokument.Elementy.Delete("TrE_Lp=" + element.Lp.ToString());
                                     }
@@ -424,7 +421,7 @@ namespace optimaEdi
                                 // Save must come before the placeholder is replaced, because
                                 // Dokument.ID is assigned by saving.
                                 Sesja.Save();
-                                KmArray = KmArray.Replace("FakturaID", Dokument.ID.ToString());
+                                insertKorekty = insertKorekty.Replace("FakturaID", Dokument.ID.ToString());
 
                                 // The connection may have been closed by earlier adapter fills,
                                 // which reopen and close it themselves.
@@ -433,7 +430,7 @@ namespace optimaEdi
                                     conn.Open();
                                 }
                                
-                                SqlCommand command = new SqlCommand(KmArray, conn);
+                                SqlCommand command = new SqlCommand(insertKorekty, conn);
                                 try
                                 {
                                     Log.LogAdd("Dodanie do bazy informacji o dokonanych korektach");
@@ -443,7 +440,7 @@ namespace optimaEdi
                                 {
                                     MessageBox.Show("Błąd podczas update query na KorektyZamowienia " + e.ToString());
                                     Log.LogAdd("Błąd podczas query " + e.ToString());
-                                    Log.LogAdd("Query :" + KmArray);
+                                    Log.LogAdd("Query :" + insertKorekty);
                                 }
 
                                 // wyjscie z petli
@@ -459,7 +456,6 @@ namespace optimaEdi
                                 // dropping the whole session and opening a fresh one, so it cannot
                                 // be saved by a later Sesja.Save for another invoice.
                                 Dokument = null;
-                                Sesja = null;
                                 Sesja = Program.ERP.Login.CreateSession();
                             }
                         }
@@ -468,7 +464,6 @@ namespace optimaEdi
                             // After a failure the session may hold a half-built document, so it is
                             // replaced before trying the next invoice.
                             Log.LogAdd("Błąd podczas tworzenia korekty. Tworzę nową sesje " + e.ToString());
-                            Sesja = null;
                             Sesja = Program.ERP.Login.CreateSession();
 
                         }
@@ -546,9 +541,9 @@ namespace optimaEdi
 
 
 
-                foreach (String Aopiekun in opiekunowie)
+                foreach (String opiekun in opiekunowie)
                 {
-                    if (!String.IsNullOrEmpty(Aopiekun))
+                    if (!String.IsNullOrEmpty(opiekun))
                     {
 
 
@@ -556,12 +551,12 @@ namespace optimaEdi
                         {
                             if (k == 0)
                             {
-                                Int32 opId = Int32.Parse(Aopiekun);
+                                Int32 opId = Int32.Parse(opiekun);
                                 kontakt.OpiekunId = opId;
                             }
                             else
                             {
-                                Int32 opId = Int32.Parse(Aopiekun);
+                                Int32 opId = Int32.Parse(opiekun);
                                 OP_CCRMLib.ICrmUczestnik crmUczestnik = (OP_CCRMLib.ICrmUczestnik)uczestnicy.AddNew();
                                 crmUczestnik.PodmiotTyp = 8;
                                 crmUczestnik.PodmiotId = opId;
@@ -569,7 +564,7 @@ namespace optimaEdi
                         }
                         catch (Exception e)
                         {
-                            Log.LogAdd("Pomijam niepoprawny identyfikator operatora CRM: " + Aopiekun);
+                            Log.LogAdd("Pomijam niepoprawny identyfikator operatora CRM: " + opiekun);
                         }
                         k++;
                     }
@@ -584,12 +579,12 @@ namespace optimaEdi
 
 
                 // One relation object per document, so every document in the list is linked.
-                foreach (dsSchematyImportu.ImportResoult id in list)
+                foreach (dsSchematyImportu.ImportResoult dokument in list)
                 {
                     OP_CSRSLib.IDokRelacja dokRelacja = (OP_CSRSLib.IDokRelacja)dokumenty.AddNew();
 
-                    dokRelacja.DokumentId = id.Id;
-                    dokRelacja.DokumentTyp = id.Type;
+                    dokRelacja.DokumentId = dokument.Id;
+                    dokRelacja.DokumentTyp = dokument.Type;
                     dokRelacja.ParentTyp = (int)OP_CSRS_ParenTypEnum.OP_CSRS_PT_Kontakt;
                 }
    
@@ -630,8 +625,6 @@ namespace optimaEdi
         /// <param name="dodajCRM"></param>
         public dsSchematyImportu.ImportResoult saveToOptima(bool loguj, int rodzajDokumentu, int typDokumentu, int KntId, string magazynSymbol, int DDF, int zatwierdz, int fpId, bool dodajCRM)
         {
-            bool applyOnlyOncePO = true;
-
 
             Erp.ERP.LogIn();
 
@@ -717,8 +710,8 @@ namespace optimaEdi
                             // dodajemy oddzielnego obiorcę
                             if (currRow.Trn_LocId != 0)
                             {
-                                CDNBase.ICollection podmiot1 = (CDNBase.ICollection)unSesja.CreateObject("CDN.Kontrahenci", null);
-                                odbiorca = (CDNHeal.IKontrahent)podmiot1["Knt_KntId= " + currRow.Trn_LocId.ToString()];
+                                CDNBase.ICollection kontrahenci = (CDNBase.ICollection)unSesja.CreateObject("CDN.Kontrahenci", null);
+                                odbiorca = (CDNHeal.IKontrahent)kontrahenci["Knt_KntId= " + currRow.Trn_LocId.ToString()];
 
 
                                 Log.LogAdd("Ustalam obiorce " + podmiot);
@@ -735,7 +728,7 @@ namespace optimaEdi
                         {
                             // Every item is found or created before the document is built, because
                             // lines are added by item code and the code must already exist.
-                            CDNTwrb1.ITowar twr = getTowar(elementRow, unSesja, podmiot);     //znajdź towar na bazie xml-a
+                            getTowar(elementRow, unSesja, podmiot);     //znajdź towar na bazie xml-a
                         }
                         // zapis Konta i Towarów
 
@@ -760,11 +753,11 @@ namespace optimaEdi
 
                             // dodawanie nagłówka dokumentu
                             Log.LogAdd("Tworze Nagłówek FZ");
-                            CDNHlmn.SerwisHaMag POSerwis = (CDNHlmn.SerwisHaMag)unSesja.CreateObject("CDN.SerwisHaMag", Type.Missing);
-                            CDNHlmn.DokumentyHaMag PO = (CDNHlmn.DokumentyHaMag)unSesja.CreateObject("CDN.DokumentyHaMag", null);
+                            CDNHlmn.SerwisHaMag serwis = (CDNHlmn.SerwisHaMag)unSesja.CreateObject("CDN.SerwisHaMag", Type.Missing);
+                            CDNHlmn.DokumentyHaMag dokumenty = (CDNHlmn.DokumentyHaMag)unSesja.CreateObject("CDN.DokumentyHaMag", null);
 
                             // tworze nowy dokument
-                            document = (CDNHlmn.IDokumentHaMag)PO.AddNew(null);
+                            document = (CDNHlmn.IDokumentHaMag)dokumenty.AddNew(null);
 
                             CDNBase.ICollection formyPlatnosci = (CDNBase.ICollection)unSesja.CreateObject("CDN.FormyPlatnosci", null);
 
@@ -865,11 +858,10 @@ namespace optimaEdi
                                 // Exchange rate is stored as numerator over a denominator of 1; a
                                 // zero rate leaves the API default.
                                 double kursL = (double)currRow.TrN_KursWal;
-                                int kursM = 1;
-                                if (kursL != 0 && kursM!=0)
+                                if (kursL != 0)
                                 {
                                     document.KursL = kursL;
-                                    document.KursM = kursM;
+                                    document.KursM = 1;
                                 }
                             }
 
@@ -889,7 +881,7 @@ namespace optimaEdi
                                 Log.LogAdd("Ustawiam numer obcy" + InvoiceNumber);
                             document.NumerObcy = InvoiceNumber;
                             Log.LogAdd("Ustawiam data platnosci" + InvoicePaymentDueDate);
-                            if (applyOnlyOncePO && fakturaLubZwrot)
+                            if (fakturaLubZwrot)
                                 document.Termin = InvoicePaymentDueDate;
                             // Payments are generated at save only for transfer payment forms with
                             // no default term and a due date different from the document date.
@@ -1430,12 +1422,12 @@ namespace optimaEdi
                     // Without '/' the flat part is empty.
                     if (dzielnik == -1) dzielnik = SellerStreetAndNumber.Length;
 
-                    Int32 qq2 = SellerStreetAndNumber.IndexOfAny("0123456789".ToCharArray(), 0);
+                    Int32 poczatekNumeru = SellerStreetAndNumber.IndexOfAny("0123456789".ToCharArray(), 0);
                     // Without a digit the whole text up to the flat is the street.
-                    if (qq2 == -1) qq2 = dzielnik;
+                    if (poczatekNumeru == -1) poczatekNumeru = dzielnik;
                     Adres.NrLokalu = SellerStreetAndNumber.Substring(dzielnik).Trim();
-                    Adres.NrDomu = SellerStreetAndNumber.Substring(qq2, SellerStreetAndNumber.Length - qq2 - Adres.NrLokalu.Length).Trim();
-                    Adres.Ulica = SellerStreetAndNumber.Substring(0, qq2).Trim();
+                    Adres.NrDomu = SellerStreetAndNumber.Substring(poczatekNumeru, SellerStreetAndNumber.Length - poczatekNumeru - Adres.NrLokalu.Length).Trim();
+                    Adres.Ulica = SellerStreetAndNumber.Substring(0, poczatekNumeru).Trim();
 
                 }
                 Adres.KodPocztowy = SellerPostalCode;
@@ -1465,11 +1457,11 @@ namespace optimaEdi
         {
 
             //***************** Ustalenie grup ***********
-            CDNHeal.CfgGrupy gupsy = (CDNHeal.CfgGrupy)Sesja.CreateObject("CDN.CfgGrupy", null);
+            CDNHeal.CfgGrupy grupy = (CDNHeal.CfgGrupy)Sesja.CreateObject("CDN.CfgGrupy", null);
             CDNHeal.CfgGrupa grupa = null;
             try
             {
-                grupa = (CDNHeal.CfgGrupa)gupsy[" Gru_Typ=" + typ.ToString() + " and Gru_Nazwa = '" + sqlTekst(jm) + "'"];
+                grupa = (CDNHeal.CfgGrupa)grupy[" Gru_Typ=" + typ.ToString() + " and Gru_Nazwa = '" + sqlTekst(jm) + "'"];
             }
             catch
             {
@@ -1481,7 +1473,7 @@ namespace optimaEdi
             if (grupa == null)
             {
                 // jednostka miary nie znaleziona trzeba dodać:
-                grupa = (CDNHeal.CfgGrupa)gupsy.AddNew(null);
+                grupa = (CDNHeal.CfgGrupa)grupy.AddNew(null);
                 grupa.Typ = typ;
                 grupa.Nazwa = jm;
                 grupa.Opis = jm;
@@ -1530,7 +1522,7 @@ namespace optimaEdi
 
             CDNTwrb1.ITowar twr = null;
             //***************** Ustalenie sposobu dodawania towaru i znalezienie towarów w bazie ********
-            CDNTwrb1.Towary Towaty = (CDNTwrb1.Towary)Sesja.CreateObject("CDN.Towary", null);
+            CDNTwrb1.Towary towary = (CDNTwrb1.Towary)Sesja.CreateObject("CDN.Towary", null);
 
 
             // Item lookup order: by stored ID, then EAN (also as code or additional EAN), then
@@ -1540,7 +1532,7 @@ namespace optimaEdi
 
                 try
                 {
-                    twr = (CDNTwrb1.ITowar)Towaty["Twr_TwrId= " + eRow.OptimaId.ToString()];
+                    twr = (CDNTwrb1.ITowar)towary["Twr_TwrId= " + eRow.OptimaId.ToString()];
                 }
                 catch (Exception e)
                 { }
@@ -1553,7 +1545,7 @@ namespace optimaEdi
                 try
                 {
 
-                    twr = (CDNTwrb1.ITowar)Towaty["Twr_EAN= '" + sqlTekst(eRow.EAN) + "' OR Twr_Kod = '" + sqlTekst(eRow.EAN) + "' OR EXISTS ( select * from [CDN].[TwrEan] where TwE_TwrId = Twr_TwrId and TwE_EAN = '" + sqlTekst(eRow.EAN) + "' )"];
+                    twr = (CDNTwrb1.ITowar)towary["Twr_EAN= '" + sqlTekst(eRow.EAN) + "' OR Twr_Kod = '" + sqlTekst(eRow.EAN) + "' OR EXISTS ( select * from [CDN].[TwrEan] where TwE_TwrId = Twr_TwrId and TwE_EAN = '" + sqlTekst(eRow.EAN) + "' )"];
                 }
                 catch (Exception e)
                 { }      
@@ -1569,7 +1561,7 @@ namespace optimaEdi
                 //**************** UWAGA, eCode moze bylo puste ********
                 try
                 {
-                    twr = (CDNTwrb1.ITowar)Towaty["Twr_Kod= '" + sqlTekst(eRow.Code) + "' OR Twr_KodDostawcy= '" + sqlTekst(eRow.Code) + "'"];
+                    twr = (CDNTwrb1.ITowar)towary["Twr_Kod= '" + sqlTekst(eRow.Code) + "' OR Twr_KodDostawcy= '" + sqlTekst(eRow.Code) + "'"];
                 }
                 catch (Exception e)
                 {
@@ -1579,7 +1571,7 @@ namespace optimaEdi
             // Dodawanie towarów
             if (twr == null)
             {
-                twr = (CDNTwrb1.ITowar)Towaty.AddNew(null);
+                twr = (CDNTwrb1.ITowar)towary.AddNew(null);
                 twr.Nazwa = eRow.Name;
                 if (knt != null)
                 {
@@ -1624,8 +1616,8 @@ namespace optimaEdi
                     if (grupa != null)
                     {
                         twr.TwGGIDNumer = grupa.GIDNumer;
-                        CDNTwrb1.ITwrGrupa mf = (CDNTwrb1.ITwrGrupa)twr.Grupy.AddNew(null);
-                        mf.GIDNumer = grupa.GIDNumer;
+                        CDNTwrb1.ITwrGrupa grupaTowaru = (CDNTwrb1.ITwrGrupa)twr.Grupy.AddNew(null);
+                        grupaTowaru.GIDNumer = grupa.GIDNumer;
                         
 
                     }
