@@ -111,7 +111,7 @@ namespace DokumentLibraryCore
         }
 
         /// <summary>Runs the schema's PreQuery (SQL text) when it has one.</summary>
-        public static void PreExecquteQuery(SqlConnection conn, string sql)
+        public static void PreExecuteQuery(SqlConnection conn, string sql)
         {
             if (!String.IsNullOrEmpty(sql))
             {

@@ -1498,7 +1498,7 @@ namespace optimaEdi
 
             Program.ERP.PolaczSql();
 
-            PreExecquteQuery(Erp.conn, schemat.Isc_PreQuery);
+            PreExecuteQuery(Erp.conn, schemat.Isc_PreQuery);
 
 
 
